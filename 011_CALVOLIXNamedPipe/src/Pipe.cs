@@ -93,8 +93,12 @@ namespace CALVOLIX.NamedPipe {
             Debug("starting new pipe");
             if (onInfoAvailable != null)
                 this.InfoAvailable += onInfoAvailable;
-            PipeSecurity security = new PipeSecurity();
-            security.AddAccessRule(new PipeAccessRule("Everyone", PipeAccessRights.ReadWrite, AccessControlType.Allow));
+            // Mono has no pipe access rules (a pipe with a PipeSecurity throws there): it opens without.
+            PipeSecurity security = null;
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
+                security = new PipeSecurity();
+                security.AddAccessRule(new PipeAccessRule("Everyone", PipeAccessRights.ReadWrite, AccessControlType.Allow));
+            }
             pipe = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte,
                 PipeOptions.Asynchronous, 4096, 4096, security);
             reader = new StreamReader(pipe);

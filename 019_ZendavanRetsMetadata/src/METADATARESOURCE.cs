@@ -8,7 +8,6 @@ namespace Zendavan.Rets.Metadata
 
 
 
-    using Zendavan.Rets.Common;
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.832")]
     [System.SerializableAttribute()]

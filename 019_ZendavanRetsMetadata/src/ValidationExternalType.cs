@@ -4,7 +4,6 @@ namespace Zendavan.Rets.Metadata
 
     using System.Collections.Generic;
 
-    using Zendavan.Rets.Common;
 
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.832")]

@@ -8,7 +8,7 @@ namespace CYLATRA.Utils.Forms
     /// <summary>
     /// Text box whose height follows its own line count, so the whole text shows without scrolling.
     /// </summary>
-    public class PanText : Textbox
+    public class PanText : TextBox
     {
         public PanText()
         {
