@@ -1,0 +1,4 @@
+namespace Zendavan.Rets.Client
+{
+	public delegate void DataReadEventHandler(object sender, DataReadEventargs e);
+}
