@@ -5,6 +5,7 @@ using System.Text;
 using System.Web;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using CYLATRA;
 using CYLATRA.Utils;
 using Zendavan.Rets;
 using Zendavan.Rets.Metadata;
@@ -316,14 +317,14 @@ namespace Zendavan.Rets.Client
 				NewStream.Close();
 			}
 
-			Diagnostics.Trace("HttpClient", "{rq.Method} {rq.Address}\r\n{rq.Headers}", null);
+			Diagnostics.Trace("HttpClient", "{0} {1}\r\n{2}", rq.Method, rq.Address, rq.Headers);
 
 			stats?.RegisterRequest( rq );
 			PreRequest();
 			wrs = rq.GetResponse();
 			LastConnected = DateTime.Now;
 			stats?.RegisterResponse( wrs );
-			Diagnostics.Trace("HttpClient", string.Format("{0} {1}\r\n{2}", (int)wrs.StatusCode, wrs.StatusDescription, wrs.Headers), null);
+			Diagnostics.Trace("HttpClient", "{0} {1}\r\n{2}", (int)wrs.StatusCode, wrs.StatusDescription, wrs.Headers);
 
 			// Keeps the headers actually sent, including framework-added ones, for later
 			// inspection.

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 
+using CYLATRA;
 using Zendavan.Rets.Metadata;
 
 namespace Zendavan.Rets.Client

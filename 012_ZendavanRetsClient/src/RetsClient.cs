@@ -326,7 +326,7 @@ namespace Zendavan.Rets.Client {
 				wrs = RequestFactory.GetResponse(ewse);
 
 				// If the user is unauthorized, give the settings a chance to show a dialog
-				if (wrs != null && wrs.StatusCode == HttpStatusCode.Unauthorized
+				if (wrs != null && wrs.StatusCode == System.Net.HttpStatusCode.Unauthorized
 					&& Settings.CanShowDialog && Settings.ShowDialog(rq, ewse)) {
 					CYLATRA.Utils.Diagnostics.Trace("RetsClient", "{0} {1}\r\n{2}", (int)wrs.StatusCode, wrs.StatusDescription, wrs.Headers);
 					return;
@@ -367,7 +367,7 @@ namespace Zendavan.Rets.Client {
 			// A request ID is generated only when none is set, so an existing ID is kept.
 			if (RequestHeaders.Get("RETS-Request-ID") == null) {
 				string id = Guid.NewGuid().ToString();
-				RequestHeaders.Set("RETS-Request-ID", id);
+				rq.Headers.Set("RETS-Request-ID", id);
 			}
 
 			// Without a user agent password, no RETS-UA-Authorization header is sent.

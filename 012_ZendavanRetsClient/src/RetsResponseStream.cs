@@ -241,7 +241,6 @@ namespace Zendavan.Rets.Client
 					Consume(at + 1 - bufPos);
 					return line.EndsWith("\r") ? line.Substring(0, line.Length - 1) : line;
 				}
-				scanned = bufLen;
 				int kept = bufLen - bufPos;
 				if (!Fill())
 				{
@@ -338,11 +337,10 @@ namespace Zendavan.Rets.Client
 			{
 				return null;
 			}
-			// The part is parsed with the delimiter behind it, as MultipartPart.GetParts does, so
-			// a blank line right at its end is still found.
-			byte[] source = new byte[part.Length + delimiter.Length];
+			// One byte more behind the part, as MultipartPart's search stops one short of the end,
+			// so a blank line right at the end of the part is still found.
+			byte[] source = new byte[part.Length + 1];
 			Array.Copy(part, source, part.Length);
-			Array.Copy(delimiter, 0, source, part.Length, delimiter.Length);
 			return new MultipartPart(source, 0, part.Length);
 		}
 
@@ -409,7 +407,12 @@ namespace Zendavan.Rets.Client
 				return "";
 			}
 			string values = line.TrimStart();
-			values = values.Substring(type.Length + 2);
+			string open = "<" + type + ">";
+			if (!values.StartsWith(open, StringComparison.OrdinalIgnoreCase))
+			{
+				return "";
+			}
+			values = values.Substring(open.Length);
 			string close = "</" + type + ">";
 			string end = values.TrimEnd();
 			if (end.EndsWith(close, StringComparison.OrdinalIgnoreCase))
@@ -522,7 +525,11 @@ namespace Zendavan.Rets.Client
 			int n = inner.Read(buffer, bufLen, buffer.Length - bufLen);
 			if (n <= 0)
 			{
+				// Read to the end: the response is closed so its connection serves the next
+				// request, as the caller may never dispose this stream.
 				innerEnded = true;
+				inner.Close();
+				response.Close();
 				return false;
 			}
 			fromServer += n;
@@ -619,7 +626,8 @@ namespace Zendavan.Rets.Client
 		}
 
 		/// <summary>
-		/// After a delimiter: "--" marks the last one; the rest of its line is dropped.
+		/// After a delimiter: "--" marks the last one, after which the rest of the body is
+		/// dropped; otherwise the rest of its line is.
 		/// </summary>
 		private void SkipBoundaryLine()
 		{
@@ -629,7 +637,7 @@ namespace Zendavan.Rets.Client
 			}
 			while (true)
 			{
-				int at = Array.IndexOf(buffer, (byte)'\n', bufPos, bufLen - bufPos);
+				int at = partsEnded ? -1 : Array.IndexOf(buffer, (byte)'\n', bufPos, bufLen - bufPos);
 				if (at >= 0)
 				{
 					Consume(at + 1 - bufPos);

@@ -14,6 +14,11 @@ namespace Zendavan.Rets.Metadata {
 
     public enum MetadataGetterStatus {
         NotStarted, Working, HaveData, Failed, 
+        // The same states under the names the getters and their viewers use.
+        Unfinished = NotStarted, Start = NotStarted, NotLoaded = NotStarted, Preparing = NotStarted,
+        Running = Working, ThreadRunning = Working, Retrieving = Working,
+        Finished = HaveData, Done = HaveData, Loaded = HaveData, Ok = HaveData,
+        Error = Failed,
     }
 
     public delegate void MetadataGetterFinishedDelegate(IMetadataGetter sender, System.EventArgs e);

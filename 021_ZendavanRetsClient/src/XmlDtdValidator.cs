@@ -11,7 +11,9 @@ namespace Zendavan.Rets.Client
     /// Members are ordered from best to worst, and AddError relies on this order to keep the worst
     /// result seen. Do not reorder them.
     /// </summary>
-    public enum XmlValidationResult { OK = 0, Warnings, NotValid, NotWellFormed }
+    public enum XmlValidationResult { OK = 0, Warnings, NotValid, NotWellFormed,
+        // RetsRequest's names for the same results.
+        Valid = OK, Errors = NotValid, Invalid = NotWellFormed }
 
     /// <summary>
     /// This object will validate a string containing the response from the RETS server against a DTD.

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using Zendavan.Rets;
 using Zendavan.Rets.Client;
+using CYLATRA;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -746,7 +747,7 @@ namespace CALVOLIX.Rets.Client {
             if (!Run()) {
                 return null;
             }
-            if (request.RetsStatusCode == 0) {
+            if (RetsStatusCode == 0) {
                 StringBuilder sb = new StringBuilder();
                 string delimiter = "\t";
                 string line;
@@ -1152,7 +1153,7 @@ namespace CALVOLIX.Rets.Client {
         private Exception RetsError {
             get {
                 return new RetsClientException(string.Format("RETS error {0}: {1}",
-                                request.RetsStatusCode, request.RetsStatusText));
+                                RetsStatusCode, RetsStatusText));
             }
         }
 
