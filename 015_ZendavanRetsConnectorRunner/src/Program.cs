@@ -71,10 +71,11 @@ namespace Zendavan.Rets.Connector.Runner {
         }
 
         void ProcessArg(string arg) {
-            // Arguments starting with '/' or '-' are switches and everything else is a task. An
-            // empty string would throw on arg[0]. Interactive input never reaches here empty,
-            // because a blank line ends the loop.
-            if ("/-".IndexOf(arg[0]) >= 0) {
+            // Arguments starting with '/' or '-' are switches and everything else is a task; an
+            // existing file is a task even when its absolute path starts with '/'. An empty
+            // string would throw on arg[0]. Interactive input never reaches here empty, because
+            // a blank line ends the loop.
+            if ("/-".IndexOf(arg[0]) >= 0 && !File.Exists(arg)) {
                 switch (arg.Substring(1).ToLower()) {
                     case "help": case "?":
                         ShowHelp();
@@ -176,8 +177,9 @@ namespace Zendavan.Rets.Connector.Runner {
         static string TemporaryLine(string message) {
             // Pads or cuts to one less than the window width so the line never wraps and the
             // trailing \r brings the next progress line back over it. With width 79, a
-            // 100-character message keeps 76 characters plus "...".
-            int width = Console.WindowWidth - 1;
+            // 100-character message keeps 76 characters plus "...". Redirected output, or a
+            // terminal that reports no width, takes 80 columns.
+            int width = (Console.IsOutputRedirected || Console.WindowWidth <= 0 ? 80 : Console.WindowWidth) - 1;
 
             // Only the first line is shown. Carriage returns and tabs become spaces so they cannot
             // move the cursor.

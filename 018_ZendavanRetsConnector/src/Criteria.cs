@@ -783,7 +783,11 @@ namespace Zendavan.Rets.Connector
 
 		public enum Code
 		{
-			EQ, LT, LE, GT, GE, ISANY, LIKE, START, END, BTW, CONTAINS, ANY, ALL, NONE, NOT_EQ, AND, OR, NOT_OR
+			EQ, LT, LE, GT, GE, ISANY, LIKE, START, END, BTW, CONTAINS, ANY, ALL, NONE, NOT_EQ, AND, OR, NOT_OR,
+			// Names used by the search criteria controls; a set of alternatives is an OR, and a
+			// set nested in one restricts it (AND).
+			Equals = EQ, Less_Than = LT, Less_Than_Or_Equals = LE, Greater_Than = GT, Greater_Than_Or_Equals = GE,
+			Between = BTW, In = ISANY, Alternate = OR, Restrict = AND
 		}
 
 		public static string Name(Code code)

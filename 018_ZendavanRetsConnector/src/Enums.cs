@@ -11,7 +11,14 @@ namespace Zendavan.Rets.Connector
 		SuccesWithMd,
 		FailureWithMd,
 		New,
-		Running
+		Running,
+		// The same statuses under the names the Runner, the Scheduler and the task list use.
+		Succeeded = Success,
+		SucceededWithChanges = SuccesWithMd,
+		FailedWithChanges = FailureWithMd,
+		MetadataChanged = MDchange,
+		Working = Running,
+		Scheduled = New
 	}
 
 	/// <summary>
@@ -22,7 +29,18 @@ namespace Zendavan.Rets.Connector
 		Xml_Standard,
 		Xml_Compact,
 		Xml_Decoded,
-		Text
+		Text,
+		// Xml is the format saved as the server sends it (STANDARD-XML); the others are the names
+		// the task windows and the script builder use.
+		Xml = Xml_Standard,
+		XMLstd = Xml_Standard,
+		XMLcompact = Xml_Compact,
+		XMLdecoded = Xml_Decoded,
+		Delimited = Text,
+		STANDARD_XML = Xml_Standard,
+		COMPACT = Xml_Compact,
+		COMPACT_DECODED = Xml_Decoded,
+		TABULAR = Text
 	}
 
 	public enum CriteriaType
@@ -36,7 +54,15 @@ namespace Zendavan.Rets.Connector
 		Text,
 		Time,
 		Date,
-		Combined
+		Combined,
+		// Names used by the search criteria controls.
+		Combo = Combined,
+		LOOKUP = Lookup,
+		LOOKUP_MULTI = LookupMulti,
+		NUMBER = Number,
+		DATETIME = DateTime,
+		TIME = Time,
+		DATE = Date
 	}
 
 	public enum Frequency
@@ -53,7 +79,21 @@ namespace Zendavan.Rets.Connector
 		a30min,
 		a3hrs,
 		a6hrs,
-		a12hrs
+		a12hrs,
+		// Names used by the task list.
+		Hourly = hourly,
+		Daily = daily,
+		Weekly = weekly,
+		Monthly = monthly,
+		Yearly = yearly,
+		Every5Minute = a5min,
+		Every10Minute = a10min,
+		Every15Minute = a15min,
+		Every20Minute = a20min,
+		Every30Minute = a30min,
+		Every3Hour = a3hrs,
+		Every6Hour = a6hrs,
+		TwiceDaily = a12hrs
 	}
 
 	/// <summary>
@@ -63,7 +103,14 @@ namespace Zendavan.Rets.Connector
 	{
 		Overwite,
 		Append,
-		UniqueFile
+		UniqueFile,
+		// Names used by the task runner, the task windows and the script builder.
+		Overwrite = Overwite,
+		MultipleFiles = UniqueFile,
+		UniqueFilename = UniqueFile,
+		OVERWRITE = Overwite,
+		APPEND = Append,
+		ONE_FILE_PER_MODIFIED_DATE_DAY = UniqueFile
 	}
 
 	public enum FieldNameOption
@@ -72,6 +119,9 @@ namespace Zendavan.Rets.Connector
 		Short,
 		Standard,
 		System,
-		Db
+		Db,
+		// Names used by the criteria control and the script builder.
+		StandardName = Standard,
+		STANDARDNAME = Standard
 	}
 }

@@ -169,7 +169,9 @@ namespace Zendavan.Rets.Connector
 		}
 		public enum StorageType
 		{
-			MediaFiles = 0, LocationsFile, LocationInData
+			MediaFiles = 0, LocationsFile, LocationInData,
+			// Names used by the media and data format controls.
+			Object = MediaFiles, File = LocationsFile, Loc = LocationInData, Url = LocationInData
 		};
 		private StorageType storage;
 		/// <summary>

@@ -37,6 +37,8 @@ namespace Zendavan.Rets.Connector {
 
         [NonSerialized]
         private bool isDirty = false;
+        [NonSerialized]
+        private string fileName;    // the file the task was read from or saved to; run results go back there
         private int taskVersionSignature;
 
         private string name;
@@ -947,7 +949,9 @@ namespace Zendavan.Rets.Connector {
 
         public static Task LoadFrom(string filename) {
             using (var st = File.Open(filename, FileMode.Open)) {
-                return LoadTask(st);
+                var task = LoadTask(st);
+                task.fileName = filename;
+                return task;
             }
         }
 
@@ -970,6 +974,7 @@ namespace Zendavan.Rets.Connector {
 
                 new BinaryFormatter().Serialize(st, this);
             }
+            fileName = path;
             ResetDirty();
         }
 
@@ -983,7 +988,7 @@ namespace Zendavan.Rets.Connector {
         public void SaveRunResults(DateTime runTime, string serverTime, DateTime? foundModification, string logName, 
                 TaskStatus status, string resumeFilename) {
 
-            using (var st = new FileStream(this.Path, FileMode.Open, FileAccess.ReadWrite)) {
+            using (var st = new FileStream(fileName ?? this.Path, FileMode.Open, FileAccess.ReadWrite)) {
                 var next = LoadTask(st);
 
                 next.LastRun = runTime;

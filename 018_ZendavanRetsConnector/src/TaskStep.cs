@@ -902,7 +902,7 @@ namespace Zendavan.Rets.Connector
 					{
 						if (mps.SolveChangedKeyfield(this))
 						{
-							keyField = new TaskField(metadata.Field(metadata.Parent.KeyField));
+							this.keyField = new TaskField(metadata.Field(metadata.Parent.KeyField));
 							SetDirty();
 						}
 						else

@@ -100,6 +100,11 @@ namespace Zendavan.Rets.Connector
         /// <remarks>
         /// The aes coder.
         /// </remarks>
-        Aes
+        Aes,
+
+        /// <remarks>
+        /// The coder of the connector's own stored data: the aes coder.
+        /// </remarks>
+        Internal = Aes
     }
 }

@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
+using CYLATRA;
 using Zendavan.Rets.Client;
 
 namespace Zendavan.Rets.Connector

@@ -1,5 +1,4 @@
 using CYLATRA.Utils;
-using LV.Winforms;
 using Zendavan.Rets.Client;
 using Zendavan.Rets.Connector.ServerInfo;
 using Zendavan.Rets.UserAuth;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Security.Principal;
 using System.Text;
 using System.Windows.Forms;
-using Zendavan.Rets.Security;
 
 namespace Zendavan.Rets.Connector
 {

@@ -41,5 +41,7 @@ namespace Zendavan.Rets.Connector.Properties
 		internal static string UserAgent => ResourceManager.GetString("UserAgent", resourceCulture);
 
 		internal static string UserAgentPassword => ResourceManager.GetString("UserAgentPassword", resourceCulture);
+
+		internal static global::System.Drawing.Bitmap BrowseForFile => (global::System.Drawing.Bitmap)ResourceManager.GetObject("BrowseForFile", resourceCulture);
 	}
 }

@@ -80,6 +80,11 @@ namespace CYLATRA.Utils
             return Line(string.Format(format, data));
         }
 
+        public IndentedStringBuilder Indent()
+        {
+            return Indent(true);
+        }
+
         public IndentedStringBuilder Indent(bool increase)
         {
             if (increase)

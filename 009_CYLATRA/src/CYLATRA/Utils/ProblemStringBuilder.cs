@@ -11,7 +11,10 @@ namespace CYLATRA.Utils
         {
             OK = 0,
             Warning = 1,
-            Error = 2
+            Error = 2,
+            // Names used by the connector for "nothing reported".
+            None = OK,
+            Unknown = OK
         }
 
         private bool cancelled;

@@ -346,8 +346,9 @@ namespace Zendavan.Rets.Connector.Audit
             }
 
             // Granting full control to Everyone lets processes running as other accounts open the
-            // global mutex.
-            if (mySecurity)
+            // global mutex. Mono has no mutex access rules (reading them throws there): the mutex
+            // is used as it is.
+            if (mySecurity && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 try
                 {

@@ -8,7 +8,8 @@ namespace Zendavan.Rets.Connector.Audit
 	/// </summary>
 	public class ConnectionError
 	{
-		public enum Result { NoError, NoClient, NoResponse, Misdirected, Failed };
+		public enum Result { NoError, NoClient, NoResponse, Misdirected, Failed,
+			Succeeded = NoError, Ok = NoError, NotResponsive = NoClient, NoReturn = NoResponse, NotResponsiveBut = Misdirected, ServiceFailed = Failed };
 		public static readonly int DataSize = 4;
 		private Result status;
 		private String text;
