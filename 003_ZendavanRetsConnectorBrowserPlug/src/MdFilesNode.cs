@@ -52,6 +52,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 						if (md != null && md.METADATASYSTEM != null && md.METADATASYSTEM.System != null)
 						{
 							node = new MdNode(Path.GetFileName(filename), md.METADATASYSTEM.System, browser);
+							node.Tag = filename;
 							Nodes.Add(node);
 						}
 						else
@@ -113,11 +114,15 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 				int r = 0;
 				foreach (TreeNode node in Nodes)
 				{
-					// The date is read from the file system each time the grid is shown.
-					FileInfo info = new FileInfo(node.Name);
+					// The date is read from the file system each time the grid is shown, from the
+					// path kept in Tag (the node's name is the file name only).
+					FileInfo info = new FileInfo((string)node.Tag);
 					rows[r++] = new object[] { info.Name, info.LastWriteTime };
 				}
 				browser.Grid.Show(new string[] { "File Name", "Date" }, rows);
+				// Each row header is the file name, which ClickedPath appends to FullPath.
+				for (r = 0; r < rows.Length; r++)
+					browser.Grid.Rows[r].HeaderCell.Value = rows[r][0];
 			}
 			else
 				browser.Grid.Show(new string[] { "", "Click the Load icon to open a metadata file", "" });

@@ -65,7 +65,7 @@ namespace Zendavan.Rets.Connector.Browser {
         private readonly NodeHistory history = new NodeHistory();
 
         /// <summary>
-        /// The order must match the key order of imageList1 (index 0 to 29). The value is cast to
+        /// The order must match the key order of imageList1 (index 0 to 39). The value is cast to
         /// an int index, so reordering either one swaps the images.
         /// </summary>
         public enum Img {
@@ -98,7 +98,17 @@ namespace Zendavan.Rets.Connector.Browser {
             Calculator,
             Favorites,
             Magnify,
-            Pencil
+            Pencil,
+            Load,
+            Unload,
+            Plus,
+            RefreshMetadata,
+            Edit,
+            TestServer,
+            Export,
+            SaveMetadata,
+            AddServer,
+            Import
         }
 
         /// <summary>
@@ -718,6 +728,7 @@ namespace Zendavan.Rets.Connector.Browser {
             // menuStrip1
             menuStrip1.BackColor = SystemColors.ButtonFace;
             menuStrip1.Dock = DockStyle.Bottom;
+            menuStrip1.Items.AddRange(new ToolStripItem[] { mnuFile, mnuAction });
             menuStrip1.Location = new Point(0, 523);
             menuStrip1.Name = "menuStrip1";
             menuStrip1.Size = new Size(224, 24);
@@ -874,6 +885,16 @@ namespace Zendavan.Rets.Connector.Browser {
             imageList1.Images.SetKeyName(27, "Favorites.bmp");
             imageList1.Images.SetKeyName(28, "MagnifyingGlass.bmp");
             imageList1.Images.SetKeyName(29, "Pencil.bmp");
+            imageList1.Images.SetKeyName(30, "Load.bmp");
+            imageList1.Images.SetKeyName(31, "Unload.bmp");
+            imageList1.Images.SetKeyName(32, "Plus.bmp");
+            imageList1.Images.SetKeyName(33, "RefreshMetadata.bmp");
+            imageList1.Images.SetKeyName(34, "Edit.bmp");
+            imageList1.Images.SetKeyName(35, "TestServer.bmp");
+            imageList1.Images.SetKeyName(36, "Export.bmp");
+            imageList1.Images.SetKeyName(37, "SaveMetadata.bmp");
+            imageList1.Images.SetKeyName(38, "AddServer.bmp");
+            imageList1.Images.SetKeyName(39, "Import.bmp");
             // helper
             helper.HelpFileName = "RetsConnector";
             helper.HelpNamespace = "C:\\Users\\Administrator\\AppData\\Local\\Microsoft\\VisualStudio\\9.0\\ProjectAssemblies\\csve9e3x01\\RetsConnector.chm";

@@ -237,6 +237,28 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 				return sb.ToString();
 			}
 		}
+		/// <summary>
+		/// One column for each compared metadata and one row for each sub element; a cell shows
+		/// that metadata's name for the element, coloured by its SameAs group. The rows are taken
+		/// from the diff once, so a sort chosen earlier stays when the node is shown again.
+		/// </summary>
+		public override void Show()
+		{
+			MetadataGridView grid = browser.Grid;
+
+			grid.Rows.Clear();
+			grid.Columns.Clear();
+			grid.RowHeadersVisible = true;
+			grid.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.AutoSizeToDisplayedHeaders;
+			for (int i = 0; i < diff.Count; i++)
+			{
+				grid.Columns.Add(i.ToString(), diff.Name(i));
+				grid.Columns[i].SortMode = DataGridViewColumnSortMode.Programmatic;
+			}
+			if (virtualRows.Count == 0 && diff.Subs != null)
+				virtualRows.AddRange(diff.Subs.Values);
+			grid.VirtualCellsProvider = this;
+		}
 		public override string ClickedPath(MetadataGridView sender, MetadataGridViewCellEventArgs e)
 		{
 			// Depends on GetCellValue having written the row name into the header cell.

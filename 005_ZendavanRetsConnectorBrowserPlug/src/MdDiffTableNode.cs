@@ -1,5 +1,4 @@
 using System;
-using MetadataBrowser;
 using System.Windows.Forms;
 using System.Data;
 using CYLATRA;
@@ -16,9 +15,9 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
     {
         private DataTable table;
 
-        public MdDiffTableNode(MetadataBrowser.MetadataBrowser browser) : base(browser) { }
+        public MdDiffTableNode(MetadataBrowser browser) : base(browser) { }
 
-        public MdDiffTableNode(MdDiff dif, MetadataBrowser.MetadataBrowser browser)
+        public MdDiffTableNode(MdDiff dif, MetadataBrowser browser)
             : base("Overview", browser)
         {
             // The table is built once, here, and then reused by every Show and Print call.
@@ -70,7 +69,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
             // VirtualRowsCount and GetCellValue.
             mg.VirtualCellsProvider = this;
 
-            browser.AddAction("Print", MetadataBrowser.MetadataBrowser.Img.Printer, "Print the difference table", new MetadataBrowser.MetadataBrowser.ActionMethod(Print));
+            browser.AddAction("Print", MetadataBrowser.Img.Print, "Print the difference table", new MetadataBrowser.ActionMethod(Print));
         }
 
         public void Print()

@@ -1,6 +1,5 @@
 using System.IO;
 using Zendavan.Rets.Metadata;
-using Zendavan.Rets.Metadata.Tree;
 using Zendavan.Rets.Connector;
 using MetadataGetter;
 

@@ -1,7 +1,5 @@
 using System;
-using MetadataBrowser;
 using Zendavan.Rets.Metadata;
-using Zendavan.Rets.Data;
 using Zendavan.Rets.Connector;
 using Zendavan.Rets.Client;
 using System.Threading;
@@ -19,9 +17,9 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
         private MdDiff dif;
         private MdDiffTopElement[] elements;
 
-        public MdDiffWrapperNode(MetadataBrowser.MetadataBrowser browser) : base(browser) { }
+        public MdDiffWrapperNode(MetadataBrowser browser) : base(browser) { }
 
-        public MdDiffWrapperNode(string name, MdDiffTopElement[] elements, MetadataBrowser.MetadataBrowser browser)
+        public MdDiffWrapperNode(string name, MdDiffTopElement[] elements, MetadataBrowser browser)
             : base(name, browser)
         {
             this.elements = elements;

@@ -228,6 +228,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 				{
 					virtualRows.Add(mi);
 				}
+				if(rowsComparer.SortedProperty != null) virtualRows.Sort(rowsComparer);	// refilled rows keep the sort chosen before
 				grid.VirtualCellsProvider = this;
 				
 			}

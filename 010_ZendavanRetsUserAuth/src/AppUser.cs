@@ -129,6 +129,8 @@ namespace Zendavan.Rets.UserAuth
 			});
 		}
 
+		public string AvailableVersion { get { return Value("AvailableVersion"); } }
+
 		/// <summary>
 		/// Every column of the four audit categories (status, user, task, search) is kept.
 		/// </summary>

@@ -174,6 +174,16 @@ namespace Zendavan.Rets.Connector
 
         private static string HomeCallUrl => AppUser.Current.HomeCallAddress;
 
+        // Mono's ServiceController implements no member; the Scheduler's service name stands in.
+        private string ServiceName
+        {
+            get
+            {
+                try { return ctrlService.ServiceName; }
+                catch( NotImplementedException ) { return "RETS Connector Scheduler"; }
+            }
+        }
+
         private void ConnectionCheck( bool useOldResult )
         {
             if( ctrlService == null )
@@ -194,6 +204,10 @@ namespace Zendavan.Rets.Connector
                                  FormatMessage( "The {3} service is in {10} status.", ctrlService.Status ) );
                     return;
                 }
+            }
+            catch( NotImplementedException )
+            {
+                // Mono's ServiceController sees no service (mono-service runs it): the pipe below tells.
             }
             catch( InvalidOperationException ex )
             {
@@ -400,7 +414,7 @@ namespace Zendavan.Rets.Connector
             pars[1] = "RETS Connector";
             pars[2] = "Rets Connector" + " Web Service";
             // Reads ctrlService.ServiceName, so every format call depends on ctrlService.
-            pars[3] = ctrlService.ServiceName;
+            pars[3] = ServiceName;
 
             var i = 10;
             foreach( var o in args )

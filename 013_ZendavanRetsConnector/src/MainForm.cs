@@ -2,6 +2,7 @@ using Zendavan.Rets.Connector.Browser;
 using Zendavan.Rets.Connector.Controls;
 using Zendavan.Rets.Client;
 using Zendavan.Rets.UserAuth;
+using CYLATRA;
 using CYLATRA.Utils;
 using System;
 using System.Collections;
@@ -783,7 +784,7 @@ namespace Zendavan.Rets.Connector
 			// An existing getter that already holds metadata is reused, and no new fetch is
 			// started.
 			if (mdGetter != null && mdGetter.Metadata != null) return;
-			mdGetter = MetadataGetter.Get(task.LoginUrl, (IRetsClientSettings)new RetsClientSettingsDlg((IRetsClientSettings)this.task), task.RetsVersion, task.PayloadName, true);
+			mdGetter = MetadataGetter.Get(task.LoginUrl, (IRetsClientSettings)new ClientSettingsForm(task.LoginUrl, (IRetsClientSettings)this.task, task.UserAgentPassword), task.RetsVersion, task.PayloadName, true);
 			// Handlers are removed before being added because Get may return a shared getter that
 			// is already subscribed. Removing an absent handler does nothing in C#.
 			mdGetter.Progress -= new Zendavan.Rets.Metadata.MetadataGetterProgressDelegate( mdg_Progress );
@@ -1424,7 +1425,7 @@ namespace Zendavan.Rets.Connector
 		{
 			try 
 			{
-				RetsServerInfo server = new RetsServerInfo(null);
+				RetsServerInfo server = new RetsServerInfo((IDEScoder)null);
 				server.Name = task.ServerName;
 				server.Url = task.LoginUrl; 
 				server.RetsVersion = task.RetsVersion;

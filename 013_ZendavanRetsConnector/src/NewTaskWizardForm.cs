@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Zendavan.Rets.Connector.Controls;
-using Zendavan.Rets.Job;
+using CYLATRA;
 using Zendavan.Rets.Metadata;
 
 namespace Zendavan.Rets.Connector
@@ -200,11 +200,10 @@ namespace Zendavan.Rets.Connector
                     task = sd.control.Task;
                     taskStep = sd.control.Step;
 
-                    // These indexes are positions in the new-task step list: 3 is field selection,
-                    // 4 data format, 5 media, 6 log options. When the step loads no data, the data
-                    // format step is skipped, so 3 goes straight to 5. Reordering the list breaks
-                    // these checks.
-                    if (stepNumber == 3 && !taskStep.LoadData)
+                    // When the step loads no data, the data format page after field selection is
+                    // skipped, in both lists. The indexes are positions in the new-task step list:
+                    // 5 media, 6 log options. Reordering the list breaks these checks.
+                    if (sd.control == ctrlSelectFields1 && !taskStep.LoadData)
                     {
                         stepNumber++;
                     }
@@ -231,7 +230,7 @@ namespace Zendavan.Rets.Connector
             {
                 // This mirrors the forward skip: with no data loaded, Back from media returns to
                 // field selection, not to data format.
-                if (stepNumber == 5 && !taskStep.LoadData)
+                if (steps[stepNumber].control == ctrlSelectMedia1 && !taskStep.LoadData)
                 {
                     stepNumber--;
                 }

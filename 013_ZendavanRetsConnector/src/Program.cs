@@ -6,12 +6,11 @@ using System.IO;
 using System.Diagnostics;
 using System.Security.Principal;
 using System.Configuration;
-using CYLATRA.Utils.Diagnostics;
+using static CYLATRA.Utils.Diagnostics;
 using Zendavan.Rets.UserAuth;
 using Zendavan.Rets.Connector;
 using Zendavan.Rets.Connector.Audit;
 using System.Security;
-using Server.Info.Client;
 using System.Runtime.ExceptionServices;
 using CYLATRA.Utils;
 
@@ -106,7 +105,7 @@ namespace Zendavan.Rets.Connector
             catch (Exception ex)
             {
                 EventLog.WriteEntry("Rets Connector", string.Format("RetsConnector failed to start:\r\n {0}", ex));
-                MessageBox.Show(ex.ExceptionInfo(), "RetsConnector Fatal Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Info(), "RetsConnector Fatal Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return 1;
             }
             finally

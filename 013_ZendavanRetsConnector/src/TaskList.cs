@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CYLATRA.Utils;
-using Zendavan.Rets.Connector.Tasks;
 
 namespace Zendavan.Rets.Connector {
 	public class TaskList : System.Windows.Forms.UserControl {

@@ -72,7 +72,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 
 		protected override void OnStart(string[] args)
 		{
-			Diagnostics.Trace("Scheduler Service", "Starting", null);
+			Diagnostics.Trace("Scheduler Service", "Starting");
 
 			StartIt();
 
@@ -124,7 +124,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 					scheduler.KillAllTasks();
 					scheduler = null;
 				}
-				Diagnostics.Trace("Service", "Stopped", null);
+				Diagnostics.Trace("Service", "Stopped");
 			}
 			catch (Exception x)
 			{
@@ -139,7 +139,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 			mainTimer.Stop();
 			activityTimer.Stop();
 			isRunning = false;
-			Diagnostics.Trace("Service", "Paused", null);
+			Diagnostics.Trace("Service", "Paused");
 		}
 
 		protected override void OnContinue()

@@ -11,7 +11,6 @@ using System.Configuration.Install;
 using CYLATRA.Utils;
 using Zendavan.Rets;
 using Zendavan.Rets.Connector;
-using Zendavan.Rets.Connector.Queries;
 
 namespace Zendavan.Rets.Connector.Scheduler
 {
@@ -163,10 +162,10 @@ namespace Zendavan.Rets.Connector.Scheduler
 		public Scheduler()
 		{
 			CYLATRA.Utils.Diagnostics.Trace( GetType(), "Creating the Scheduler" );
-			notifier = new CALVOLIX.NamedPipe.Broadcaster( "RetsConnectorScheduler" );
-			notifier.Managing += Notifier_Managing;
 			HomeCaller = Audit.HomeCaller.Himself;
 			HomeCaller.CheckMachineStatus();
+			notifier = new CALVOLIX.NamedPipe.Broadcaster( "RetsConnectorScheduler" );
+			notifier.Managing += Notifier_Managing;
 			CYLATRA.Utils.Diagnostics.Trace( GetType(), "Scheduler created" );
 		}
 
@@ -183,7 +182,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 			notifier.Debug( "Managing {0} event: {1}", e.cause, e.message );
 			switch ( e.cause )
 			{
-				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.ClientIn:
+				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.Added:
 					Notify( e.listener, "HI!", EnabledTasksCount );
 					foreach ( ScheduledTask t in scheduledTasks.Where( t => t.Enabled ))
 					{
@@ -203,10 +202,10 @@ namespace Zendavan.Rets.Connector.Scheduler
 					}
 					HomeCaller.CheckMachineStatus();
 					break;
-				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.ClientOut:
-				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.Written:
+				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.Removed:
+				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.Failed:
 					break;
-				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.MessageReceived:
+				case CALVOLIX.NamedPipe.Broadcaster.ManagingAction.Unknown:
 					if ( e.message.Length <= 0 )
 						break;
 					switch ( e.message[0] )
@@ -448,7 +447,6 @@ namespace Zendavan.Rets.Connector.Scheduler
 						else if ( task.LastRunTime.AddMinutes( task.Slate ) <= now  || task.Resuming )
 						{
 							RunTask( task, null, task.Resuming ? 'R' : ' ' );
-							task.Running = true;
 						}
 					}
 				}
@@ -525,6 +523,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 			}
 			HomeCaller.CheckMachineStatus();
 			task.Status = TaskStatus.Working;
+			task.Running = true;
 
 			NotifyAll( "RUN", task.Name );
 			var handler = new TaskHandler( task, listener, mode );
@@ -567,6 +566,10 @@ namespace Zendavan.Rets.Connector.Scheduler
 			if ( runningTasks.ContainsKey( name ) )
 			{
 				Notify( listener, "STA", name, " Running" );
+			}
+			else
+			{
+				Notify( listener, "FAL", name, "Task does not exist" );
 			}
 		}
 

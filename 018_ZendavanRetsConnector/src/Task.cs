@@ -854,6 +854,9 @@ namespace Zendavan.Rets.Connector {
             var baseParts = baseFolder.Split(depSep, StringSplitOptions.RemoveEmptyEntries);
             int i;
             for (i = 0; i < baseParts.Length && i < pathParts.Length && string.Equals(baseParts[i], pathParts[i], StringComparison.CurrentCultureIgnoreCase); ++i) ;
+            if (i < baseParts.Length) {
+                return path;    // not under the base folder: kept as it is
+            }
             var sb = new StringBuilder();
             for (var j = i; j < pathParts.Length; ++j) {
                 sb.Append(depSep).Append(pathParts[j]);

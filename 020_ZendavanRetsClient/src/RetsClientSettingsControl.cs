@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Net;
 using System.Windows.Forms;
 
@@ -22,11 +23,11 @@ namespace Zendavan.Rets.Client
 
         public RetsClientSettingsControl()
         {
-            var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2 };
+            var table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2 };
             table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
             cmbAuthType.DropDownStyle = ComboBoxStyle.DropDownList;
-            cmbAuthType.Items.AddRange(new object[] { AuthenticationTypes.Standard, AuthenticationTypes.OAuth2 });
+            cmbAuthType.Items.AddRange(new object[] { "Standard", "OAuth2" });
             cmbAuthType.SelectedIndex = 0;
             AddRow(table, "Login URL", txtLoginUrl);
             AddRow(table, "User Name", txtUserName);
@@ -49,6 +50,18 @@ namespace Zendavan.Rets.Client
             editor.TextChanged += (s, e) => MarkChanged();
             table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
             table.Controls.Add(editor);
+        }
+
+        /// <summary>
+        /// Scales the minimum size along with the control, as .NET's Control does; Mono keeps it,
+        /// which would hold the control at its designed height over the controls below it.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            Size min = MinimumSize;
+            MinimumSize = Size.Empty;
+            base.ScaleControl(factor, specified);
+            MinimumSize = new Size((int)Math.Round(min.Width * factor.Width), (int)Math.Round(min.Height * factor.Height));
         }
 
         private void MarkChanged()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Zendavan.Rets.Client;
-using Zendavan.Rets.Common;
 using Zendavan.Rets.Metadata;
 using CYLATRA.Utils;
 
@@ -27,6 +26,9 @@ namespace Zendavan.Rets.Connector
         public ServerSettings()
         {
             InitializeComponent();
+            // Mono closes a modal form as soon as a button's DialogResult is set, before its Click
+            // handler could keep it open; btnOK_Click sets OK itself once the input is complete.
+            btnOK.DialogResult = DialogResult.None;
             // Lets the settings control swap in the current user agent for a given name through
             // ClientUserAgent.MakeCurrent.
             settings.FixUserAgent = name => ClientUserAgent.MakeCurrent(name);
@@ -179,8 +181,7 @@ Do you want to switch to the new UserAgent?
             {
                 Diagnostics.Trace(GetType(), "Incorrect Login URL: {0}", x.Message);
                 MessageBox.Show("Please enter a valid URL for Login URL.");
-                // btnOK has DialogResult OK. Resetting it to None keeps the form open if this runs
-                // while the dialog is closing.
+                // Resetting it to None keeps the form open if this runs while the dialog is closing.
                 this.DialogResult = DialogResult.None;
             }
         }
@@ -287,9 +288,12 @@ Do you want to switch to the new UserAgent?
 
             if (resultMessage != null)
             {
-                // btnOK closes the form through its DialogResult unless this handler sets None.
                 DialogResult = DialogResult.None; // don't quit
                 MessageBox.Show(resultMessage, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else
+            {
+                DialogResult = DialogResult.OK;
             }
         }
 

@@ -9,7 +9,6 @@ using Zendavan.Rets.Connector.Browser;
 using Zendavan.Rets.Client;
 using Zendavan.Rets.Connector;
 using Zendavan.Rets.Metadata;
-using Security;
 
 using IMetadataGetter = Zendavan.Rets.Metadata.IMetadataGetter;
 
@@ -595,7 +594,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins {
 				using (StreamReader sr = File.OpenText (dlg.FileName)) {
 					string line;
 					while ((line = sr.ReadLine ()) != null) {
-						RetsServerInfo server = new RetsServerInfo (line);
+						RetsServerInfo server = new RetsServerInfo (line, null, false);
 						int index = 1;
 						string name = server.Name;
 						while (RetsServerInfo.List.FindServer (name) != null)

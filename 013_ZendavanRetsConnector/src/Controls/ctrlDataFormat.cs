@@ -15,7 +15,7 @@ namespace Zendavan.Rets.Connector.Controls
 			// cmbHeaderFieldSelection_SelectedIndexChanged.
 			cmbHeaderFieldSelection.Items.Clear();
 			foreach (FieldNameOption fno in Enum.GetValues(typeof(FieldNameOption)))
-                cmbHeaderFieldSelection.Items.Add(fno);
+                if (!cmbHeaderFieldSelection.Items.Contains(fno)) cmbHeaderFieldSelection.Items.Add(fno);
 			cmbHeaderFieldSelection.SelectedIndex = 0;
 		}
         public override TaskStep Step

@@ -770,7 +770,7 @@ namespace Zendavan.Rets.Connector.Controls
             {
                 return null;
             }
-            return dlgSelectFolder.SelectedPath + "\\" + name + "{id}-{index}.{type}";
+            return System.IO.Path.Combine(dlgSelectFolder.SelectedPath, name + "{id}-{index}.{type}");
         }
 
         /// <summary>

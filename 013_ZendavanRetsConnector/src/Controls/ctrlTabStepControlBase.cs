@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Zendavan.Rets.Metadata;
-using Zendavan.Rets.Connector.Scripting.Service;
 
 namespace Zendavan.Rets.Connector.Controls
 {

@@ -7,8 +7,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using CYLATRA.Utils;
-using Zendavan.Rets.Client.QueryStrings;
-using Zendavan.Utils;
 
 namespace Zendavan.Rets.Connector.SearchControls
 {

@@ -26,6 +26,8 @@ namespace Zendavan.Rets.Connector.ServerInfo
             {
                 sc.Add(s);
             }
+            // Assigned back so the setting counts as changed: Mono's settings write only those.
+            Properties.Settings.Default.Servers = sc;
             Properties.Settings.Default.Save();
         }
 
