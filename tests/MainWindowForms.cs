@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Zendavan.Rets.Connector;
 using Xunit;
 
 // The tests share the machine's data (task folder, server list, AppUser.cod) and the Scheduler's
@@ -45,6 +47,42 @@ namespace RetsConnector.Tests
         }
 
         /// <summary>
+        /// A TaskList's Dispose leaves its folder watcher running and its Application.Idle handler
+        /// subscribed (on Mono one event for the windows of every thread): the list would go on
+        /// reading the task files that later tests write, and selecting its rows from their
+        /// threads. Both are stopped when the list is disposed.
+        /// </summary>
+        public static TaskList StopWithDispose(TaskList list)
+        {
+            list.Disposed += (s, e) => Stop(list);
+            return list;
+        }
+
+        /// <summary>Stops the list's watcher and Idle handler now (see StopWithDispose).</summary>
+        public static void Stop(TaskList list)
+        {
+            Application.Idle -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), list,
+                typeof(TaskList).GetMethod("Application_Idle", BindingFlags.NonPublic | BindingFlags.Instance));
+            ((FileSystemWatcher)typeof(TaskList).GetField("watcher", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list))?.Dispose();
+        }
+
+        /// <summary>
+        /// Runs the action with the exceptions thrown in the windows' handlers (a timer's tick, a
+        /// button's click) kept: the first is thrown afterwards. Without a ThreadException handler
+        /// Mono's Windows Forms print such an exception and call Application.Exit, which closes the
+        /// windows of every thread and leaves a quit message that ends a later test's dialog at once.
+        /// </summary>
+        public static void KeepingUiErrors(Action action)
+        {
+            Exception error = null;
+            System.Threading.ThreadExceptionEventHandler keep = (s, e) => { if (error == null) error = e.Exception; };
+            Application.ThreadException += keep;
+            try { action(); }
+            finally { Application.ThreadException -= keep; }
+            if (error != null) throw new Exception("In a window's handler: " + error.Message, error);
+        }
+
+        /// <summary>
         /// Runs the action; each modal dialog it opens goes to the first answer that takes it (the
         /// answer clicks the dialog's buttons). Any other dialog, a message box, is closed; the texts
         /// of those are returned, so a test can tell an unexpected question from a quiet run.
@@ -68,7 +106,7 @@ namespace RetsConnector.Tests
                     }
                 };
                 timer.Start();
-                action();
+                KeepingUiErrors(action);
             }
             return others;
         }

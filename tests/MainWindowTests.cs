@@ -24,9 +24,13 @@ namespace RetsConnector.Tests
         {
             Exception error = null;
             var thread = new Thread(() => {
-                try { body(); }
+                try {
+                    MainWindowForms.KeepingUiErrors(() => {
+                        try { body(); }
+                        finally { foreach (Form f in Open<Form>()) f.Dispose(); }
+                    });
+                }
                 catch (Exception e) { error = e; }
-                finally { foreach (Form f in Open<Form>()) f.Dispose(); }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
@@ -120,15 +124,12 @@ namespace RetsConnector.Tests
         }
 
         /// <summary>
-        /// Reads a task file. A task list left by an earlier test may be reading the new file at
-        /// the same moment (its watcher still runs), which Mono reports as a sharing violation.
+        /// Reads a task file. Task lists of the tests stop their watchers when disposed
+        /// (MainWindowForms.StopWithDispose): none reads the file at the same moment.
         /// </summary>
         static Task Load(string name)
         {
-            for (int attempt = 0; ; attempt++) {
-                try { return Task.LoadFrom(Task.FilePath(name)); }
-                catch (IOException) when (attempt < 50) { Thread.Sleep(100); }
-            }
+            return Task.LoadFrom(Task.FilePath(name));
         }
 
         static void Remove(params string[] names)
@@ -168,7 +169,7 @@ namespace RetsConnector.Tests
                     NewTask(name).Save(Path.Combine(dir, name + ".fir"));
                 MainWindowUi.Run(() => {
                     var form = new Form();
-                    var list = new TaskList { Dock = DockStyle.Fill };
+                    var list = MainWindowForms.StopWithDispose(new TaskList { Dock = DockStyle.Fill });
                     form.Controls.Add(list);
                     list.WorkingFolder = dir;
                     form.Show();
@@ -201,7 +202,7 @@ namespace RetsConnector.Tests
                 MainWindowUi.Run(() => {
                     var main = new MainForm();
                     main.Show();
-                    var list = (TaskList)MainWindowUi.Field(main, "taskList1");
+                    var list = MainWindowForms.StopWithDispose((TaskList)MainWindowUi.Field(main, "taskList1"));
                     MainWindowUi.Pump(() => { list.SelectedTask = name; return list.SelectedTask == name; }, "the task listed and selected");
                     MainWindowUi.Pump(() => (MainWindowUi.Field(main, "task") as Task)?.Name == name, "the task loaded");
 
@@ -366,12 +367,17 @@ namespace RetsConnector.Tests
     /// own, so a Scheduler running on this machine is not disturbed.
     /// </summary>
     [Collection(MainWindowForms.Name)]
-    public class SchedulerCtrlTests
+    public class SchedulerCtrlTests : IDisposable
     {
+        static readonly FieldInfo SchedulerPipe = typeof(SchedulerCtrl).GetField("schedulerPipe", BindingFlags.NonPublic | BindingFlags.Static);
+        readonly object savedPipe = SchedulerPipe.GetValue(null);
+
+        public void Dispose() { SchedulerPipe.SetValue(null, savedPipe); }
+
         static string UseOwnPipe()
         {
             string name = "i7sched" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            typeof(SchedulerCtrl).GetField("schedulerPipe", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, name);
+            SchedulerPipe.SetValue(null, name);
             return name;
         }
 

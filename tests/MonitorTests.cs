@@ -21,14 +21,18 @@ namespace RetsConnector.Tests
     /// </summary>
     [Collection(Name)]
     [CollectionDefinition(Name, DisableParallelization = true)]
-    public class MonitorTests
+    public class MonitorTests : IDisposable
     {
         const string Name = "Monitor window";
+        static readonly FieldInfo SchedulerPipe = typeof(ServiceMonitor).GetField("schedulerPipe", BindingFlags.NonPublic | BindingFlags.Static);
+        readonly object savedPipe = SchedulerPipe.GetValue(null);
+
+        public void Dispose() { SchedulerPipe.SetValue(null, savedPipe); }
 
         static string UseOwnPipe()
         {
             string name = "i6sched" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            typeof(ServiceMonitor).GetField("schedulerPipe", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, name);
+            SchedulerPipe.SetValue(null, name);
             return name;
         }
 
@@ -66,14 +70,19 @@ namespace RetsConnector.Tests
         {
             public Form Form;
             readonly Thread thread;
+            Exception error;
 
             public Ui(Func<Form> create)
             {
                 var shown = new ManualResetEvent(false);
                 thread = new Thread(() => {
-                    Form = create();
-                    Form.Shown += (s, e) => shown.Set();
-                    Application.Run(Form);
+                    try {
+                        MainWindowForms.KeepingUiErrors(() => {
+                            Form = create();
+                            Form.Shown += (s, e) => shown.Set();
+                            Application.Run(Form);
+                        });
+                    } catch (Exception e) { error = e; }
                 });
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.IsBackground = true;
@@ -106,7 +115,9 @@ namespace RetsConnector.Tests
             public void Dispose()
             {
                 try { Form.BeginInvoke(new MethodInvoker(Form.Close)); } catch (Exception) { }
-                thread.Join(10000);
+                // A window left open on its thread would meet the next test's windows.
+                Assert.True(thread.Join(10000), "the window did not close");
+                if (error != null) throw new Exception("On the window's thread: " + error.Message, error);
             }
         }
 

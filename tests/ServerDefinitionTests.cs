@@ -111,7 +111,7 @@ namespace RetsConnector.Tests
                     }
                 };
                 timer.Start();
-                action();
+                MainWindowForms.KeepingUiErrors(action);
             }
             return offered;
         }
@@ -124,21 +124,24 @@ namespace RetsConnector.Tests
             try
             {
                 TaskOn("i9-stale", info).Save(stale);
-                var dlg = new ServerSettings();
-                dlg.SetServerInfo(info);
-                ((RetsClientSettingsControl)dlg.Controls.Find("settings", true)[0]).Password = "new-pwd";
-                dlg.GetServerInfo(info);
-                TaskOn("i9-current", info).Save(current);
-
+                using (var dlg = new ServerSettings())
+                using (var unchanged = new ServerSettings())
                 using (var main = new MainForm())
                 {
+                    // The window is only the dialogs' owner here: its task list, never shown,
+                    // would read the changed task file from its watcher's thread meanwhile.
+                    MainWindowForms.Stop((TaskList)main.Controls.Find("taskList1", true).Single());
+                    dlg.SetServerInfo(info);
+                    ((RetsClientSettingsControl)dlg.Controls.Find("settings", true)[0]).Password = "new-pwd";
+                    dlg.GetServerInfo(info);
+                    TaskOn("i9-current", info).Save(current);
+
                     // Only the task that differs from the changed server is offered, and it takes
                     // the new password into its file.
                     Assert.Equal(new[] { "i9-stale" }, AnswerSpreadForm(() => SpreadServerChangesForm.Process(dlg, info, main)));
                     Assert.Equal("new-pwd", Task.LoadFrom(stale).Password);
 
                     // A dialog closed without changes offers nothing.
-                    var unchanged = new ServerSettings();
                     unchanged.SetServerInfo(info);
                     Assert.Null(AnswerSpreadForm(() => SpreadServerChangesForm.Process(unchanged, info, main)));
                 }

@@ -10,17 +10,20 @@ using Zendavan.Rets.Connector.ServerInfo;
 using Zendavan.Rets.Metadata;
 using Zendavan.Rets.UserAuth;
 using Xunit;
+using Xunit.Abstractions;
 using Task = Zendavan.Rets.Connector.Task;
 
 namespace RetsConnector.Tests
 {
     /// <summary>
     /// The RETS stand-in registered as the machine's one server, the way the scheduler keeps the
-    /// list (AppUser's global list), so that tasks on it may run; the list is put back afterwards.
+    /// list (AppUser's global list), so that tasks on it may run; the list and where it is kept
+    /// are put back afterwards.
     /// </summary>
     public class RegisteredServerFixture : RetsServerFixture, IDisposable
     {
         readonly string savedServers = AppUser.Current.SerializedServers;
+        readonly IRetsServerInfoRepository savedGlobal = RetsServerInfo.List.globalRepository, savedLocal = RetsServerInfo.List.localRepository;
 
         class Repository : IRetsServerInfoRepository
         {
@@ -43,7 +46,10 @@ namespace RetsConnector.Tests
 
         void IDisposable.Dispose()
         {
+            RetsServerInfo.List.globalRepository = savedGlobal;
+            RetsServerInfo.List.localRepository = savedLocal;
             AppUser.Current.SerializedServers = savedServers;
+            RetsServerInfo.List.Load();
             Dispose();
         }
     }
@@ -55,9 +61,12 @@ namespace RetsConnector.Tests
         static readonly Class Res = RETSMetadata.From(new StringReader(MetadataTests.StandInMetadata()), new List<string>())
             .System.Resource("Property").Class("RES");
 
-        public TaskRunnerTests(RegisteredServerFixture server)
+        readonly ITestOutputHelper output;
+
+        public TaskRunnerTests(RegisteredServerFixture server, ITestOutputHelper output)
         {
             this.server = server;
+            this.output = output;
             Directory.CreateDirectory(dir);
         }
 
@@ -143,8 +152,12 @@ namespace RetsConnector.Tests
             Assert.Equal(Expected().Count, File.ReadAllLines(task[0].DataFileName).Length);
 
             // The last modification found is kept in the task, and the next run starts from it.
+            // It is found by halving a time span whose ends the queries carry to the second (the
+            // "s" format): the time kept may lie within the second after the found modification,
+            // and its whole second is what the next run asks for.
             loaded = Task.LoadFrom(Path.Combine(dir, "incremental.fir"));
             DateTime since = loaded.LastFoundModification;
+            since = since.AddTicks(-(since.Ticks % TimeSpan.TicksPerSecond));
             DateTime latest = Expected().Max(r => DateTime.Parse(r["ModificationTimestamp"]));
             Assert.InRange(since, latest.AddSeconds(-30), latest);
             Assert.Equal(TaskStatus.Success, new TaskRunner(loaded).Run());
@@ -180,8 +193,12 @@ namespace RetsConnector.Tests
             using (Process runner = Process.Start(start))
             {
                 runner.StandardInput.Close();
-                runner.StandardOutput.ReadToEnd();
+                // What the runner said is shown when a test fails.
+                output.WriteLine("runner " + start.Arguments + ":" + Environment.NewLine + runner.StandardOutput.ReadToEnd());
                 runner.WaitForExit();
+                output.WriteLine("exit code " + runner.ExitCode);
+                foreach (string log in Directory.GetFiles(dir, "*.log"))
+                    output.WriteLine(log + ":" + Environment.NewLine + File.ReadAllText(log));
                 return runner.ExitCode;
             }
         }

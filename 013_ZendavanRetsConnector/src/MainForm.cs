@@ -94,6 +94,18 @@ namespace Zendavan.Rets.Connector
 			}
 		}
 
+		/// <summary>
+		/// Mono validates every control of a closing window, those on the hidden task tabs (with no
+		/// task or search behind them) too; .NET validates only the one being left. Only the shown
+		/// ones are validated there.
+		/// </summary>
+		public override bool ValidateChildren()
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				return base.ValidateChildren();
+			return ValidateChildren(ValidationConstraints.Selectable | ValidationConstraints.Visible);
+		}
+
 		#endregion
 
 		#region Tasks: [New Task] (left panel), [Show Task Details], [<], [>]
