@@ -2,9 +2,9 @@ namespace Zendavan.Rets.Connector
 {
 	using System;
 	using System.Drawing;
-	using System.Text;
 	using System.Windows.Forms;
 	using CYLATRA.Utils;
+	using Zendavan.Rets.Connector.Browser.Plugins;
 
 	/// <summary>
 	/// The machine's RETS server definitions (RetsServerInfo.List): add, edit in ServerSettings and
@@ -99,19 +99,8 @@ namespace Zendavan.Rets.Connector
 			if (server == null) return;
 			try
 			{
-				// The tasks using the server are named before the user confirms.
-				StringBuilder message = new StringBuilder();
-				MessageBoxIcon icon = MessageBoxIcon.Question;
-				foreach (string name in owner.TaskNames(server, server.Url, server.UserName, server.UserAgent, server.Payload))
-					message.AppendLine(name);
-				if (message.Length > 0)
-				{
-					message.Insert(0, "Following tasks use this server. If you delete the server definition, these tasks may not be able to run anymore.\r\n\r\n");
-					icon = MessageBoxIcon.Exclamation;
-				}
-				message.AppendLine();
-				message.AppendLine("Are you sure to delete the selected definition?");
-				if (MessageBox.Show(this, message.ToString(), "Delete a RETS Server definition", MessageBoxButtons.YesNo, icon) == DialogResult.Yes)
+				// The tasks using the server are named before the user confirms, as the Metadata Browser does.
+				if (ServerNode.ConfirmRemove(this, server, owner))
 					RetsServerInfo.List.Remove(server);
 			}
 			catch (Exception ex)

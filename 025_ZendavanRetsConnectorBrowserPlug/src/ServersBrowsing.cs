@@ -341,12 +341,23 @@ namespace Zendavan.Rets.Connector.Browser.Plugins {
 		}
 
 		void RemoveServer () {
+			RetsServerInfo selected = (browser.Tree.SelectedNode as ServerNode).server;
+			ITaskServerAssigner servers = (browser.FindForm () as ITaskServerAssignerProvider).TaskServerAssigner;
+			// The tree node is removed only if the list removal succeeds, keeping tree and list in
+			// step.
+			if (ConfirmRemove (null, selected, servers))
+				if (RetsServerInfo.List.Remove (selected))
+					browser.Tree.SelectedNode.Remove ();
+		}
+
+		/// <summary>
+		/// Asks the user whether the server definition is to be deleted (Server List asks the same).
+		/// </summary>
+		public static bool ConfirmRemove (IWin32Window owner, RetsServerInfo selected, ITaskServerAssigner servers) {
 			// The grid is filled from the tasks that reference this server, so the user sees the
 			// impact before confirming.
-			RetsServerInfo selected = (browser.Tree.SelectedNode as ServerNode).server;
 			StringBuilder message = new StringBuilder ();
 			MessageBoxIcon icon = MessageBoxIcon.Question;
-			ITaskServerAssigner servers = (browser.FindForm () as ITaskServerAssignerProvider).TaskServerAssigner;
 			if (servers != null) {
 				// The lookup passes the connection fields as well as the server object, presumably
 				// so tasks tied to the same login are also found.
@@ -362,11 +373,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins {
 				message.AppendLine ();
 			}
 			message.AppendLine ("Are you sure to delete the selected definition?");
-			// The tree node is removed only if the list removal succeeds, keeping tree and list in
-			// step.
-			if (MessageBox.Show (message.ToString (), "Delete a RETS Server definition", MessageBoxButtons.YesNo, icon) == DialogResult.Yes)
-				if (RetsServerInfo.List.Remove (selected))
-					browser.Tree.SelectedNode.Remove ();
+			return MessageBox.Show (owner, message.ToString (), "Delete a RETS Server definition", MessageBoxButtons.YesNo, icon) == DialogResult.Yes;
 		}
 
 		/// <summary>
