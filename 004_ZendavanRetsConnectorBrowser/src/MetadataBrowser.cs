@@ -561,7 +561,7 @@ namespace Zendavan.Rets.Connector.Browser {
         /// <param name="sender">Status bar sender</param>
         /// <param name="sbdevent">Status bar drawing event arguments container</param>
         private void barStatus_DrawItem(object sender, StatusBarDrawItemEventArgs sbdevent) {
-            if (sbdevent.Panel == sbpMLLogo) {
+            if (sbdevent.Panel == sbpMLLogo && mlLogo != null) {
                 sbdevent.Graphics.DrawImage(mlLogo, sbdevent.Bounds);
             }
             if(sbdevent.Panel == sbpResoLogo && resoLogo != null) {

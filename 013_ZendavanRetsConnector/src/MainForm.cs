@@ -546,7 +546,7 @@ namespace Zendavan.Rets.Connector
 		
 		private void barStatus_DrawItem(object sender, StatusBarDrawItemEventArgs sbdEvent)
 		{
-			if (sbdEvent.Panel == sbpMLLogo) 
+			if (sbdEvent.Panel == sbpMLLogo && mlLogo != null) 
 			{
 				// Logos are stretched to the owner-drawn panel bounds.
 				sbdEvent.Graphics.DrawImage(mlLogo, sbdEvent.Bounds);
