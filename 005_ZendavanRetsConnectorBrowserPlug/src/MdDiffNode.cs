@@ -61,13 +61,13 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 					return sortIndex;
 				}
 				// Choosing a new column starts ascending (1). Choosing the same column again flips
-				// the sign of sortOrder.
+				// the order; an unset order becomes ascending.
 				set
 				{
 					if (sortIndex != value)
 						sortOrder = 1;
 					else // sortIndex == value
-						sortOrder *= -1;
+						sortOrder = (sortOrder == 1) ? -1 : 1;
 					sortIndex = value;
 				}
 			}
