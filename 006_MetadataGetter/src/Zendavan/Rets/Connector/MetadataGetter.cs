@@ -108,12 +108,16 @@ namespace Zendavan.Rets.Connector
                 // The settings are read before the lock; a null settings object throws here and is
                 // turned into a null return by the catch below.
                 string key = Key(url, settings.UserName, retsVersion, settings.UserAgent, payloadName);
-                // The first lookup is done without the lock to avoid locking for the common cached
-                // case; the lookup is repeated under the lock because another thread may have
+                // The first lookup is done under a short lock for the common cached case; the
+                // lookup is repeated under the second lock because another thread may have
                 // added the key in between.
-                if (getters.TryGetValue(key, out MetadataGetter result))
+                MetadataGetter result;
+                lock (getters)
                 {
-                    return result;
+                    if (getters.TryGetValue(key, out result))
+                    {
+                        return result;
+                    }
                 }
                 lock (getters)
                 {
@@ -146,6 +150,7 @@ namespace Zendavan.Rets.Connector
             // A null getter gives an empty key, which normally matches no entry, so removing null
             // has no effect.
             string key = Key(getter);
+            lock (getters)
             if (getters.ContainsKey(key))
             {
                 getters.Remove(key);
@@ -157,7 +162,7 @@ namespace Zendavan.Rets.Connector
         /// </summary>
         public static void DiscardAll()
         {
-            getters.Clear();
+            lock (getters) getters.Clear();
         }
 
         /// <summary>
@@ -199,6 +204,7 @@ namespace Zendavan.Rets.Connector
             // change, for instance after login. In that case the stale entry is dropped and the
             // getter is stored under its current key, unless another getter already holds that
             // key.
+            lock (getters)
             if (!getters.ContainsKey(key) || getters[key] != mg)
             {
                 // Whether or not this was the result of our setting the password,
