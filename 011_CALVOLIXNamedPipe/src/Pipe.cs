@@ -97,7 +97,7 @@ namespace CALVOLIX.NamedPipe {
             PipeSecurity security = null;
             if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
                 security = new PipeSecurity();
-                security.AddAccessRule(new PipeAccessRule("Everyone", PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                security.AddAccessRule(new PipeAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow));
             }
             pipe = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte,
                 PipeOptions.Asynchronous, 4096, 4096, security);

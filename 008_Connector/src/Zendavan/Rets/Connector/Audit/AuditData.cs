@@ -352,14 +352,25 @@ namespace Zendavan.Rets.Connector.Audit
             {
                 try
                 {
+                    if (synchro == null)
+                    {
+                        synchro = Mutex.OpenExisting(mtxName, System.Security.AccessControl.MutexRights.ReadPermissions | System.Security.AccessControl.MutexRights.ChangePermissions);
+                    }
+
                     System.Security.AccessControl.MutexSecurity sec = synchro.GetAccessControl();
                     System.Security.AccessControl.MutexAccessRule acl = new System.Security.AccessControl.MutexAccessRule(
-                        "Everyone",
+                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
                         System.Security.AccessControl.MutexRights.FullControl,
                         System.Security.AccessControl.AccessControlType.Allow);
 
                     sec.AddAccessRule(acl);
                     synchro.SetAccessControl(sec);
+
+                    if (exists)
+                    {
+                        synchro.Close();
+                        synchro = Mutex.OpenExisting(mtxName);
+                    }
 
                     EventLog.WriteEntry("Rets Connector", "Mutex Permissions Set", EventLogEntryType.Information);
                 }
