@@ -336,7 +336,8 @@ namespace Zendavan.Rets.Connector
                             else
                                 try
                                 {
-                                    if( WebRequest.Create( serviceChecker.SiteUrl ).GetResponse() == null )
+                                    using( WebResponse siteResponse = WebRequest.Create( serviceChecker.SiteUrl ).GetResponse() )
+                                    if( siteResponse == null )
                                     {
                                         // clientError records the desktop's own attempt. It is
                                         // added to the details after the service and site entries.

@@ -146,9 +146,12 @@ namespace Zendavan.Rets.Connector.Audit
         {
             try
             {
-                if (WebRequest.Create(site).GetResponse() == null)
+                using (WebResponse siteResponse = WebRequest.Create(site).GetResponse())
                 {
-                    AddError(ConnectionError.Result.NoResponse, string.Format("{0} failed to return a response.", site));
+                    if (siteResponse == null)
+                    {
+                        AddError(ConnectionError.Result.NoResponse, string.Format("{0} failed to return a response.", site));
+                    }
                 }
             }
             catch (Exception ex)
