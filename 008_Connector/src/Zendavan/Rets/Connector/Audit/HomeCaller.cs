@@ -409,8 +409,8 @@ namespace Zendavan.Rets.Connector.Audit
     }
 
     /// <summary>
-    /// The object is created before it is filled, so an exception during filling returns it partly
-    /// filled and is only traced.
+    /// The object is created before it is filled; an exception during filling is traced and null
+    /// is returned.
     /// </summary>
     private HomeCallService.AuditData Audit(string folder)
     {
@@ -485,6 +485,7 @@ namespace Zendavan.Rets.Connector.Audit
       catch (Exception e)
       {
         Diagnostics.Trace(GetType(), "Unable to generate HomeCall audit data: {0}", e);
+        auditData = null;
       }
       return auditData;
     }
