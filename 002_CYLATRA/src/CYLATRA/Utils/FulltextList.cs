@@ -137,7 +137,7 @@ namespace CYLATRA.Utils
 					// The start is cut away behind "..." one character per step, so the end next
 					// to the word stays visible.
 					left = "..." + left.Substring(1);
-					while ((int)gfx.MeasureString(left,Font).Width >= mid) 
+					while (left.Length > 0 && (int)gfx.MeasureString(left,Font).Width >= mid) 
 					{
 						if (left.Length > 4)
 							left = "..." + left.Substring(4);

@@ -131,7 +131,7 @@ namespace CYLATRA.Utils
         if (width > center)
         {
           left = "..." + left.Substring (1);
-          while ((width = (int) graph.MeasureString (left, this.Font).Width) >= center)
+          while (left.Length > 0 && (width = (int) graph.MeasureString (left, this.Font).Width) >= center)
           {
             if (left.Length > 4)
               left = "..." + left.Substring (4);
