@@ -27,10 +27,29 @@ namespace CYLATRA.Utils
             public string lpszProgressTitle;
         }
         /// <summary>
+        /// Same fields with natural alignment, as the shell lays them out in 64-bit processes.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        struct SHFILEOPSTRUCT64
+        {
+            public IntPtr hwnd;
+            [MarshalAs(UnmanagedType.U4)]
+            public int wFunc;
+            public string pFrom;
+            public string pTo;
+            public short fFlags;
+            [MarshalAs(UnmanagedType.Bool)]
+            public bool fAnyOperationsAborted;
+            public IntPtr hNameMappings;
+            public string lpszProgressTitle;
+        }
+        /// <summary>
         /// With CharSet.Auto, strings marshal as Unicode on NT-based Windows.
         /// </summary>
         [DllImport("shell32.dll", CharSet = CharSet.Auto/*File names are ANSI in Win9x/ME*/)]
         private static extern int SHFileOperation(ref SHFILEOPSTRUCT FileOp);
+        [DllImport("shell32.dll", CharSet = CharSet.Auto)]
+        private static extern int SHFileOperation(ref SHFILEOPSTRUCT64 FileOp);
         private const int FoMove = 0x1;
         private const int FoCopy = 0x2;
         private const int FoDelete = 0x3;
@@ -80,7 +99,16 @@ namespace CYLATRA.Utils
                     fileop = new SHFILEOPSTRUCT { wFunc = Recycler.FoDelete, fFlags = FofSilent | FofAllowUndo | FofNoConfirmation | FofNoErrorUi, pFrom = filename + "\0\0" };
                     // Zero means success. Any other value is a shell error code, which is traced
                     // with the file name.
-                    int iret = SHFileOperation(ref fileop);
+                    int iret;
+                    if (IntPtr.Size == 8)
+                    {
+                        SHFILEOPSTRUCT64 fileop64 = new SHFILEOPSTRUCT64 { wFunc = fileop.wFunc, fFlags = fileop.fFlags, pFrom = fileop.pFrom };
+                        iret = SHFileOperation(ref fileop64);
+                    }
+                    else
+                    {
+                        iret = SHFileOperation(ref fileop);
+                    }
                     if (iret == 0)
                     {
                         Diagnostics.Trace(@"Recycler", @"file {0} has been recycled", filename);
