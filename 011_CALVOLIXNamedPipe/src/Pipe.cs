@@ -122,6 +122,12 @@ namespace CALVOLIX.NamedPipe {
                 } catch (ObjectDisposedException) {
                     Debug("NamedPipeListener is closed");
                     this.IsClosed = true;
+                } catch (IOException e) {
+                    Debug("NamedPipe connection lost: {0}", e);
+                    if (pipe.IsConnected)
+                        pipe.Disconnect();
+                    reader.DiscardBufferedData();
+                    pipe.BeginWaitForConnection(ReadData, pipe);
                 }
                 foreach (string message in received)
                     try {
