@@ -126,10 +126,10 @@ namespace Zendavan.Rets.Client
 						{
 							string tok;
 							string cfgStr =
-								  "scope=" + cfg.OAuthScope
-								+ "&client_secret=" + cfg.Password
+								  "scope=" + HttpUtility.UrlEncode(cfg.OAuthScope)
+								+ "&client_secret=" + HttpUtility.UrlEncode(cfg.Password)
 								+ "&grant_type=client_credentials"
-								+ "&client_id=" + cfg.UserName;
+								+ "&client_id=" + HttpUtility.UrlEncode(cfg.UserName);
 
 							string credKey = cfg.OAuthUrl + " ? " + cfgStr,
 								credName = cfg.UserName + "@" + cfg.OAuthUrl + "?" + cfg.OAuthScope;
