@@ -119,6 +119,11 @@ namespace Zendavan.Rets.Client
                     this.status = MetadataGetterStatus.Error;
                 }
 
+                if (this.thread == System.Threading.Thread.CurrentThread)
+                {
+                    this.thread = null;
+                }
+
                 //alert that we are done
                 if (this.Finished != null)
                 {
@@ -129,6 +134,8 @@ namespace Zendavan.Rets.Client
 
         public virtual void GetFile(string filename)
         {
+            // Once Run is reached, Run itself sets the final status and raises Finished.
+            bool ran = false;
             try
             {
                 if (!this.CanRun(false, true))
@@ -143,11 +150,20 @@ namespace Zendavan.Rets.Client
                     File.Delete(filename);
                 }
 
+                ran = true;
                 this.Run(false, filename);
             }
             catch (Exception ex)
             {
                 this.exception = ex;
+                if (!ran)
+                {
+                    this.status = MetadataGetterStatus.Error;
+                    if (this.Finished != null)
+                    {
+                        this.Finished(this, new EventArgs());
+                    }
+                }
             }
         }
 
@@ -191,9 +207,8 @@ namespace Zendavan.Rets.Client
 
         public void Cancel()
         {
-            // Throws NullReferenceException if Run has not started yet, since thread is set only
-            // inside Run.
-            this.thread.Abort();
+            // Does nothing when no run is in progress; thread is set only while Run works.
+            this.thread?.Abort();
         }
 
         public MetadataGetterStatus Wait(ushort seconds)
