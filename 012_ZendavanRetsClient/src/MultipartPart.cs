@@ -158,9 +158,9 @@ namespace Zendavan.Rets.Client
 			{
                 try
 				{
-                    // Searching for CRLF first means the opening boundary is missed if it is the
-                    // very first bytes of the body.
-                    int start = MultipartPart.Find(data, boundary, 0);
+                    // The opening boundary may be the very first bytes of the body, without a
+                    // preceding CRLF; from 0 the skip below still ends just past its line.
+                    int start = MultipartPart.Find(data, boundary.Substring(2), 0) == 0 ? 0 : MultipartPart.Find(data, boundary, 0);
                     while ( start>=0 )
 					{
 						start += boundary.Length;
@@ -207,7 +207,7 @@ namespace Zendavan.Rets.Client
 			var boundary = Boundary(type);
 			if ( boundary != null )
 			{
-				var start = Find(data, boundary, 0);
+				var start = Find(data, boundary.Substring(2), 0) == 0 ? 0 : Find(data, boundary, 0);
                 bool proceed = true;
                 while ( proceed)
 				{
