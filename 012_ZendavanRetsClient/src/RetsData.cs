@@ -101,18 +101,20 @@ namespace Zendavan.Rets.Client
 			WebException wex = ex as WebException;
 			if (wex?.Response != null)
 			{
-				Stream strm = wex.Response.GetResponseStream();
-				// The buffer size comes from strm.Length, so this branch needs a stream that
-				// reports its length.
-				responseData = new byte[strm.Length];
-				if (strm.CanSeek)
+				// Only the stream is closed, which frees the connection; the response stays
+				// readable for HttpStatusCode and HttpStatusDescription.
+				using (Stream strm = wex.Response.GetResponseStream())
+				using (MemoryStream buffer = new MemoryStream())
 				{
-					strm.Seek(0, SeekOrigin.Begin);
+					if (strm.CanSeek)
+					{
+						strm.Seek(0, SeekOrigin.Begin);
+					}
+					// The body is copied until the end of the stream, so its length need not be known.
+					strm.CopyTo(buffer);
+					responseData = buffer.ToArray();
 				}
-				// The return value of Read is not checked, so the code relies on a single call
-				// filling the whole buffer.
-				strm.Read(responseData, 0, (int)strm.Length);
-				responseString = Encoding.ASCII.GetString(responseData);
+				responseString = Encoding.UTF8.GetString(responseData);
 			}
 			else
 			{
@@ -192,9 +194,8 @@ namespace Zendavan.Rets.Client
 				{
 					return "";
 				}
-				// ASCII decoding turns every byte above 0x7F into '?', so non-ASCII content is
-				// lost in String, Xml and Table.
-				responseString = Encoding.ASCII.GetString(Bytes);
+				// UTF-8 decoding keeps non-ASCII content in String, Xml and Table.
+				responseString = Encoding.UTF8.GetString(Bytes);
 
 				return responseString;
 			}
