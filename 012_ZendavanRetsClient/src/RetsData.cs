@@ -349,7 +349,7 @@ namespace Zendavan.Rets.Client
 
 		/// Internal class used to build map the RETS DTD entities to files in a local cache
 		/// This also prevents the reading of DTD files from the web if the PC is off line.
-		private class DtdResolver : XmlUrlResolver
+		internal class DtdResolver : XmlUrlResolver
 		{
 			/// <summary>
 			/// With a base URI, standard resolution applies. Without one, the file must exist in

@@ -296,8 +296,9 @@ namespace Zendavan.Rets.Client
 						else
 						{
 							_ResponseXml = new XmlDocument();
-							// Unlike RetsData.ParseXml, this document keeps the default resolver,
-							// so a DOCTYPE in the reply may be fetched.
+							// Like RetsData.ParseXml, this document has no resolver, so a
+							// DOCTYPE in the reply is not fetched.
+							_ResponseXml.XmlResolver = null;
 							_ResponseXml.LoadXml(ResponseDataString);
 						}
 					}
@@ -322,7 +323,7 @@ namespace Zendavan.Rets.Client
 			{
 				if (ResponseData != null)
 				{
-					return System.Text.ASCIIEncoding.ASCII.GetString(ResponseData);
+					return System.Text.Encoding.UTF8.GetString(ResponseData);
 				}
 				else
 				{
@@ -687,7 +688,9 @@ namespace Zendavan.Rets.Client
 				// else
 				// This instance has the Element and the Type, read through
 				XmlReaderSettings settings = new XmlReaderSettings();
-				settings.DtdProcessing = DtdProcessing.Prohibit;
+				settings.DtdProcessing = DtdProcessing.Parse;
+				// Without a resolver the DTD is never read and every element is reported undeclared.
+				settings.XmlResolver = new RetsData.DtdResolver();
 				settings.ValidationType = ValidationType.DTD;
 				settings.ValidationEventHandler +=
 						new System.Xml.Schema.ValidationEventHandler(XmlValidationCallBack);
