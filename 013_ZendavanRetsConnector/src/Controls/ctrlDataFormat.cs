@@ -170,8 +170,9 @@ namespace Zendavan.Rets.Connector.Controls
             // The FilterIndex values are 1-based positions in dlgSaveFile.Filter: 1 is text, 2 is
             // XML, 3 is all files.
             dlgSaveFile.FilterIndex = rdDataDelimited.Checked ? 1 : rdDataXml.Checked ? 2 : 3;
-            // The header, decoding, delimiter and batching options apply only to delimited output.
-            cmbHeaderFieldSelection.Enabled = chkDataDecoded.Enabled = chkDataWithHeaders.Enabled = cmbDataDelimiter.Enabled = chkUseIndex.Enabled = chkUseOffset.Enabled = rdDataDelimited.Checked;
+            // The header, decoding and delimiter options apply only to delimited output. Batching
+            // options are set by SetBatchSizeEnabled.
+            cmbHeaderFieldSelection.Enabled = chkDataDecoded.Enabled = chkDataWithHeaders.Enabled = cmbDataDelimiter.Enabled = rdDataDelimited.Checked;
         }
 
 		private void chkDataDecoded_CheckedChanged(object sender, EventArgs e)
