@@ -70,28 +70,27 @@ namespace Zendavan.Rets.Connector.Controls
                 // into the incoming task.
                 base.Task = null; // clear it until we've done setting up...
                 this.pickIncrementSince.Value = DateTime.Now;
-                // From here on handlers run with the task set, so each control assignment below
-                // can also write its value back to the task.
-                base.Task = value;
+                // The task is set only after the controls below are loaded, so the handlers they
+                // fire do not write back into it.
                 // Reset to now so a task with no schedule does not inherit the time of the
                 // previously shown task; a scheduled task overwrites it with its first entry's
                 // time.
                 time = System.DateTime.Now;
-                if (task != null)
+                if (value != null)
 				{
-					if (task.Schedule.Count == 0)
+					if (value.Schedule.Count == 0)
 					{
 						chkEnableScheduling.Checked = false;
 						cmbFrequency.SelectedItem = FrequencyShow.daily;
 					}
 					else
 					{
-						chkEnableScheduling.Checked = task.Enabled;
+						chkEnableScheduling.Checked = value.Enabled;
 						// Only the first schedule entry is shown and edited; SetScheduledTime
 						// elsewhere always targets index 0.
-						time = task.Schedule[0].Time;
+						time = value.Schedule[0].Time;
 						foreach( FrequencyShow fs in cmbFrequency.Items)
-							if ((Frequency)fs == task.Schedule[0].Frequency)
+							if ((Frequency)fs == value.Schedule[0].Frequency)
 							{
 								cmbFrequency.SelectedItem = fs;
 								// Called by hand because SelectedItem may already equal this item,
@@ -102,36 +101,37 @@ namespace Zendavan.Rets.Connector.Controls
 					}
 					// DateTimePicker throws if Value is below MinDate, so an unset
 					// (DateTime.MinValue) IncrementalSince leaves the picker at now.
-					if (task.IncrementalSince > pickIncrementSince.MinDate)
-						pickIncrementSince.Value = task.IncrementalSince;
+					if (value.IncrementalSince > pickIncrementSince.MinDate)
+						pickIncrementSince.Value = value.IncrementalSince;
 					
-					if (!task.Incremental)
+					if (!value.Incremental)
 						rdDownloadFull.Checked = true;
-					else if (task.IncrementalUseSince)
+					else if (value.IncrementalUseSince)
 						rdDownloadSince.Checked = true;
 					else
 						rdDownloadIncremental.Checked = true;
 
 					// NumericUpDown throws if the value is outside 0..1440, so a stored offset
 					// outside that range fails here.
-					numIncrementalOffset.Value = (decimal)task.IncrementalOffset;
-					lblLastRunTime.Text = this.TimeString( task.LastRun );
-					lblLastSuccessTime.Text = task.LastServerSuccessTime;
-					lblLastSuccessTime1.Text = this.TimeString(task.LastFoundModification);
-					chkAllowResume.Checked = task.AllowResume;
-					if (task.ResumeInScheduler)
+					numIncrementalOffset.Value = (decimal)value.IncrementalOffset;
+					lblLastRunTime.Text = this.TimeString( value.LastRun );
+					lblLastSuccessTime.Text = value.LastServerSuccessTime;
+					lblLastSuccessTime1.Text = this.TimeString(value.LastFoundModification);
+					chkAllowResume.Checked = value.AllowResume;
+					if (value.ResumeInScheduler)
 						rdResumeInScheduler.Checked = true;
 					else
 						rdResumeManualOnly.Checked = true;
 
-					chkReschedule.Checked = task.RescheduleForResume;
-					txtRescheduleMinutes.Text = task.RescheduleForResumeTime.ToString();
+					chkReschedule.Checked = value.RescheduleForResume;
+					txtRescheduleMinutes.Text = value.RescheduleForResumeTime.ToString();
 				}
 				else
 				{
 					chkEnableScheduling.Checked = false;
 					cmbFrequency.SelectedItem = FrequencyShow.daily;
 				}
+				base.Task = value;
 			}
 		}
 		/// <summary>
@@ -609,7 +609,7 @@ namespace Zendavan.Rets.Connector.Controls
 			this.cmbDay.Items.Clear();
 			// This local hides the field of the same name; it is only used to pick the initial
 			// day.
-			DateTime time = DateTime.Now;
+			DateTime time = this.time;
 			if (this.task != null && this.task.Schedule.Count > 0)
 				time = this.task.Schedule[0].Time;
 
@@ -738,9 +738,8 @@ namespace Zendavan.Rets.Connector.Controls
 
 		private void numIncrementalOffset_ValueChanged(object sender, System.EventArgs e)
 		{
-			// Unlike the other handlers this does not check task for null, so a value change while
-			// task is null throws.
-			task.IncrementalOffset = (int) numIncrementalOffset.Value;
+			if (task != null)
+				task.IncrementalOffset = (int) numIncrementalOffset.Value;
 		}
 
 		/// <summary>
@@ -793,7 +792,10 @@ namespace Zendavan.Rets.Connector.Controls
 			// Only positive whole numbers are saved; otherwise focus returns to the box so the
 			// user must correct it.
 			if (Int32.TryParse( txtRescheduleMinutes.Text, out v ) && v > 0)
-				task.RescheduleForResumeTime = v;
+			{
+				if (task != null)
+					task.RescheduleForResumeTime = v;
+			}
 			else
 			{
 				MessageBox.Show( "Time to reschedule must be a positive integer" );
