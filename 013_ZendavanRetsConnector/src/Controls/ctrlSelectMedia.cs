@@ -398,7 +398,8 @@ namespace Zendavan.Rets.Connector.Controls
                         {
                             return false;
                         }
-                        txtMediaFileNames.Text = txt;
+                        view.Path = txtMediaFileNames.Text = txt;
+                        txtMediaFileNames_Validated(this, EventArgs.Empty);
                     }
                     // or the name of the file to keep the media locations in
                     if (view.Storage == MediaSelection.StorageType.File && string.IsNullOrEmpty(view.Media.LocationsFilename))
