@@ -263,15 +263,12 @@ Do you want to continue downloading Media? ", step.Name),
 
 			switch (dialogResult) {
 				case DialogResult.Yes:
-					// The values string is split on commas and each part must match a criterion
-					// value exactly, so a space after a comma stops that value from matching.
+					// The values string is the missing values joined with commas
+					// (Criterion.SetMetadata), and each part must match a criterion value exactly.
 					string[] removedValues = values.Split(new char[] { ',' });
-					// The new array is sized on the assumption that every removed value is present
-					// once in crit.Value. For example, 5 values with 2 removed gives 3 slots. If
-					// fewer match, the extra slots stay null; if more match, or values repeat, the
-					// sizes no longer agree.
-					string[] newValues = new string[crit.Value.Length - removedValues.Length];
-					int i = 0;
+					// The kept values are collected in a list, so its size follows the number of
+					// values that remain.
+					List<string> newValues = new List<string>();
 
 					foreach (string value in crit.Value) {
 						bool isGood = true;
@@ -282,10 +279,10 @@ Do you want to continue downloading Media? ", step.Name),
 							}
 						}
 						if (isGood)
-							newValues[i++] = value;
+							newValues.Add(value);
 					}
 
-					crit.Value = newValues;
+					crit.Value = newValues.ToArray();
 					// The format arguments are swapped, so the field is printed first and the
 					// values second.
 					Warning("{1} values {0} removed from search Criteria .", values, crit.Field);
