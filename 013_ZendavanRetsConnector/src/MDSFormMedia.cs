@@ -168,6 +168,10 @@ namespace Zendavan.Rets.Connector
                 {
                     this.media.Remove(item.Tag as MediaSelection);
                 }
+                else if (!this.media.Contains(item.Tag as MediaSelection))
+                {
+                    this.media.Add(item.Tag as MediaSelection);
+                }
             }
 
             // With nothing left to drop, the form closes without a prompt. Answering No keeps the
