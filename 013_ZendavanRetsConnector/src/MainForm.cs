@@ -927,6 +927,7 @@ namespace Zendavan.Rets.Connector
                         SaveTask.Option.Save | SaveTask.Option.Keep | SaveTask.Option.Discard | SaveTask.Option.Cancel
                        ) == SaveTask.Option.Cancel)
                         return false;
+                    this.mdGetter = mdg;
                     // Second pass with this form as owner, so the solver can ask the user about
                     // each problem.
                     problemSolver = new InteractiveMetadataProblemSolver(this);
