@@ -44,12 +44,12 @@ namespace Zendavan.Rets.Connector
                         if (!File.Exists(currentUserConfig))
                         {
                             DirectoryInfo configRoot = new DirectoryInfo(currentUserConfig).Parent?.Parent?.Parent;
-                            // Picks the least recently written user.config among other versions,
-                            // because orderby is ascending; null when no other copy exists.
+                            // Picks the most recently written user.config among other versions,
+                            // because orderby is descending; null when no other copy exists.
                             FileInfo oldUserConfig = configRoot == null ? null :
                                                      (from f in configRoot.GetDirectories("RetsConnector.*").SelectMany(d => d.GetDirectories()).SelectMany(d => d.GetFiles("user.config"))
                                                       where f.FullName != currentUserConfig
-                                                      orderby f.LastWriteTime
+                                                      orderby f.LastWriteTime descending
                                                       select f).FirstOrDefault();
                             if (oldUserConfig != null)
                             {
