@@ -374,7 +374,7 @@ namespace Zendavan.Rets.Connector {
 							break;
 						case Frequency.TwiceDaily:
 							// hh is the 12-hour clock, so 14:30 shows as 02:30.
-							SubItems.Add(string.Format("twice a day at {0} am/pm", sched.Frequency, sched.Time.ToString("hh:mm")));
+							SubItems.Add(string.Format("twice a day at {1} am/pm", sched.Frequency, sched.Time.ToString("hh:mm")));
 							break;
 						case Frequency.Weekly:
 							SubItems.Add(string.Format("{0} on {1} at {2}", sched.Frequency, sched.Time.DayOfWeek,
