@@ -98,7 +98,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 				mainTimer.Interval = (60 - now.Second) * 1000 - now.Millisecond;
 
 				// Reached only on success; on failure the error is logged, timers stay stopped and
-				// OnStart still returns.
+				// the exception is passed on (OnStart fails; OnContinue stays paused).
 				isRunning = true;
 				mainTimer.Start();
 				activityTimer.Start();
@@ -107,6 +107,7 @@ namespace Zendavan.Rets.Connector.Scheduler
 			{
 				CYLATRA.Utils.Diagnostics.LogWinEvent("Rets Connector Scheduler", "Start Failed: " + ex.ToString());
 				Diagnostics.Trace("Service", "Start Failed: {0}", ex);
+				throw;
 			}
 		}
 		protected override void OnStop()
@@ -144,7 +145,16 @@ namespace Zendavan.Rets.Connector.Scheduler
 
 		protected override void OnContinue()
 		{
-			StartIt();
+			try
+			{
+				StartIt();
+			}
+			catch (Exception)
+			{
+				// Logged by StartIt; a later Continue tries again. Passed on, it would end
+				// mono-service's loop and the process without OnStop.
+				return;
+			}
 			if(scheduler != null)
 				Diagnostics.Trace("Service", "Scheduler continuing with {0} scheduled tasks", scheduler.EnabledTasksCount);
 		}
