@@ -109,7 +109,7 @@ namespace Zendavan.Rets.Connector.Scripting {
 				Indent(false).Line("} else {").Indent();
 				// Mode 8 opens for appending and true creates the file if it is missing, so lines
 				// add to whatever CreateTextFile left there; -1 opens it as Unicode.
-				Line("var f = fso.OpenTextFile({0},8,true,-1);", Quote(data));
+				Line("var f = fso.OpenTextFile(currentFileName,8,true,-1);");
 				Line("var line;");
 				Line("posInScript = \"reading server data in step \"+{0};", Quote(step.Name));
 				Line("while((line = client.ReadLine()) != null) {").Indent();
