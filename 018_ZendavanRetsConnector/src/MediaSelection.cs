@@ -340,7 +340,8 @@ namespace Zendavan.Rets.Connector
 			{
 				// GetObjectMetadata reports a missing object and returns null rather than
 				// throwing, so this can still return true with MediaType null.
-				MediaType = mps.GetObjectMetadata(resource, metadataObjectName);
+				MdObject md = mps.GetObjectMetadata(resource, metadataObjectName);
+				if (md != null) MediaType = md; else mediaType = null;
 				foreach (TaskField field in FilenameFields)
 				{
 				}
