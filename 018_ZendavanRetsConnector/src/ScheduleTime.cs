@@ -220,11 +220,14 @@ namespace Zendavan.Rets.Connector
 
                     break;
                 case Frequency.yearly:
-                    // No day clamp: a 29 February start throws in a non-leap year.
-                    LocalCurrentTime = new DateTime(CurrentTime.Year, StartTime.Month, StartTime.Day, StartTime.Hour, StartTime.Minute, 0);
+                    // The day is clamped to the month's length, so a 29 February start runs on 28 February in a non-leap year.
+                    LocalCurrentTime = new DateTime(CurrentTime.Year, StartTime.Month, Math.Min(StartTime.Day,
+                        DateTime.DaysInMonth(CurrentTime.Year, StartTime.Month)), StartTime.Hour, StartTime.Minute, 0);
                     if (LocalCurrentTime <= CurrentTime)
                     {
-                        LocalTaskStartTime = LocalCurrentTime.AddYears(1);
+                        // Next year's slot is clamped again, so a leap year gets its 29 February back.
+                        LocalTaskStartTime = new DateTime(CurrentTime.Year + 1, StartTime.Month, Math.Min(StartTime.Day,
+                            DateTime.DaysInMonth(CurrentTime.Year + 1, StartTime.Month)), StartTime.Hour, StartTime.Minute, 0);
                     }
 
                     if (LocalCurrentTime > CurrentTime)
