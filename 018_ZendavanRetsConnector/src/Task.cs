@@ -1036,6 +1036,7 @@ namespace Zendavan.Rets.Connector {
             lastServerSuccessTime = updatedTask.lastServerSuccessTime;
             lastFoundModification = updatedTask.lastFoundModification;
             lastSuccess = updatedTask.lastSuccess;
+            lastFinish = updatedTask.lastFinish;
             resumeFileName = updatedTask.resumeFileName;
         }
 
