@@ -2382,10 +2382,10 @@ namespace Zendavan.Rets.Connector
                             log.WriteLine("Failed to retrieve media: {0}", ExceptionHandler.ExceptionInfo(ex));
                             log.WriteLine("RETS status code = {0}: {1}", client.RetsStatusCode, client.RetsStatusText);
                             success = false;
-                            // The rest of the batch is padded with empty locations so later rows
-                            // are not shifted.
+                            // All remaining rows are padded with empty locations, so no data rows
+                            // are dropped from the data file.
                             if (selection.Storage == MediaSelection.StorageType.LocationInData)
-                                for (; lineIndex < first; lineIndex++)
+                                for (; lineIndex < keys.Count - i2; lineIndex++)
                                     locWriter.AppendLine("");
                             break;
                         }
