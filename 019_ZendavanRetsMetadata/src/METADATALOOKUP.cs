@@ -40,6 +40,10 @@ namespace Zendavan.Rets.Metadata {
             }
         }
         
+        public bool ShouldSerialize_LookupType() {
+            return false;
+        }
+        
         private Dictionary<string, Lookup> dictionary = new Dictionary<string, Lookup>(StringComparer.CurrentCultureIgnoreCase);
 
         #endregion overrides

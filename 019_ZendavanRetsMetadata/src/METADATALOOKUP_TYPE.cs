@@ -40,6 +40,10 @@ namespace Zendavan.Rets.Metadata {
             }
         }
 
+        public bool ShouldSerialize_Lookup() {
+            return false;
+        }
+
         private Dictionary<string, LookupType> dictionary = new Dictionary<string, LookupType>(StringComparer.CurrentCultureIgnoreCase);
         #endregion
 
