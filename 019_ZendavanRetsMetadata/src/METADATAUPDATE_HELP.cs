@@ -140,7 +140,7 @@ UpdateHelp
                 {
                     return null;
                 }
-                if (index >= updateHelp.Count)
+                if (updateHelp == null || index >= updateHelp.Count)
                 {
                     return null;
                 }
@@ -166,7 +166,7 @@ UpdateHelp
             {
                 return null;
             }
-            if (index >= updateHelp.Count)
+            if (updateHelp == null || index >= updateHelp.Count)
             {
                 return null;
             }
@@ -177,7 +177,7 @@ UpdateHelp
         {
             get
             {
-                return updateHelp.Count;
+                return updateHelp == null ? 0 : updateHelp.Count;
             }
         }
 
