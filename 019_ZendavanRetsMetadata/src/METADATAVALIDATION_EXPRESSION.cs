@@ -140,7 +140,7 @@ ValidationExpression
                 {
                     return null;
                 }
-                if (index >= validationExpression.Count)
+                if (validationExpression == null || index >= validationExpression.Count)
                 {
                     return null;
                 }
@@ -166,7 +166,7 @@ ValidationExpression
             {
                 return null;
             }
-            if (index >= validationExpression.Count)
+            if (validationExpression == null || index >= validationExpression.Count)
             {
                 return null;
             }
@@ -177,7 +177,7 @@ ValidationExpression
         {
             get
             {
-                return validationExpression.Count;
+                return validationExpression == null ? 0 : validationExpression.Count;
             }
         }
 
