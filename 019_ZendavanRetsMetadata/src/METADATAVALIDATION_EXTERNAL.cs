@@ -32,6 +32,11 @@ namespace Zendavan.Rets.Metadata
             set { if (this.validationExternal != value) { this.validationExternal = value; } }
         }
 
+        public bool ShouldSerialize_ValidationExternalType()
+        {
+            return false;
+        }
+
         private Resource parent;
 
         private Dictionary<string, ValidationExternal> dictionary =

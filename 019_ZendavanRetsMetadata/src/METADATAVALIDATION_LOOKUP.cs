@@ -39,6 +39,10 @@ namespace Zendavan.Rets.Metadata {
             }
         }
 
+        public bool ShouldSerialize_ValidationLookupType() {
+            return false;
+        }
+
         #endregion
 
         private Dictionary<string, ValidationLookup> dictionary = new Dictionary<string, ValidationLookup>(StringComparer.CurrentCultureIgnoreCase);
