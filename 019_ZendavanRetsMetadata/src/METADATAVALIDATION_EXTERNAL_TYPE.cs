@@ -32,6 +32,11 @@ namespace Zendavan.Rets.Metadata
             set { if (this.validationExternalType != value) { this.validationExternalType = value; } }
         }
 
+        public bool ShouldSerialize_ValidationExternal()
+        {
+            return false;
+        }
+
         private ValidationExternal parent;
 
         private Dictionary<string, ValidationExternalType> dictionary =

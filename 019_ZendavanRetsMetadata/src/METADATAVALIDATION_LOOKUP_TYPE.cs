@@ -40,6 +40,11 @@ namespace Zendavan.Rets.Metadata {
             }
         }
 
+        // Accepted when reading; the list is written only as ValidationLookupType.
+        public bool ShouldSerialize_ValidationLookup() {
+            return false;
+        }
+
         private Dictionary<string, ValidationLookupType> dictionary = new Dictionary<string, ValidationLookupType>(StringComparer.CurrentCultureIgnoreCase);
         #endregion
 
