@@ -910,7 +910,7 @@ namespace Zendavan.Rets.Metadata
                 {
                     return null;
                 }
-                if (index >= updateType.Count)
+                if (updateType == null || index >= updateType.Count)
                 {
                     return null;
                 }
@@ -935,7 +935,7 @@ namespace Zendavan.Rets.Metadata
             {
                 return null;
             }
-            if (index >= updateType.Count)
+            if (updateType == null || index >= updateType.Count)
             {
                 return null;
             }
@@ -943,7 +943,7 @@ namespace Zendavan.Rets.Metadata
         }
         public override int Count
         {
-            get { return updateType.Count; }
+            get { return updateType == null ? 0 : updateType.Count; }
         }
         [XmlIgnore]
         public override string _Name
