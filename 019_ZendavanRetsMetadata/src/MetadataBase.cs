@@ -84,7 +84,8 @@ namespace Zendavan.Rets.Metadata
                     if (mb is MetadataItem)
                         sb.Insert(0, mb.Name).Insert(0, ":");
                 // Drops the leading colon left by the first Insert pair.
-                sb.Remove(0, 1);
+                if (sb.Length > 0)
+                    sb.Remove(0, 1);
                 // With items "A" and "B" above a container named "X", the result is "XList A:B".
                 sb.Insert(0, "List ").Insert(0, this.Name);
                 return sb.ToString();
