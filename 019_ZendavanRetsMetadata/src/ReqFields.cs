@@ -155,6 +155,7 @@ namespace Zendavan.Rets.Metadata
 					g.FieldRemoved(f.Field);
 				}
 			}
+			used = (Count == 0);
 		}
 
 		public bool AllUsed
