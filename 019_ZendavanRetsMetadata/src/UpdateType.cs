@@ -470,7 +470,7 @@ namespace Zendavan.Rets.Metadata
                 {
                     return null;
                 }
-                if (index >= updateField.Count)
+                if (index >= Count)
                 {
                     return null;
                 }
@@ -495,7 +495,7 @@ namespace Zendavan.Rets.Metadata
             {
                 return null;
             }
-            if (index >= updateField.Count)
+            if (index >= Count)
             {
                 return null;
             }
@@ -503,7 +503,7 @@ namespace Zendavan.Rets.Metadata
         }
         public override int Count
         {
-            get { return updateField.Count; }
+            get { return updateField == null ? 0 : updateField.Count; }
         }
         [XmlIgnore]
         public override string _Name
