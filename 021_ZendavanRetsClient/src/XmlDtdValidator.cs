@@ -79,7 +79,9 @@ namespace Zendavan.Rets.Client
                 }
 
                 XmlReaderSettings settings = new XmlReaderSettings();
-                settings.DtdProcessing = DtdProcessing.Prohibit;
+                settings.DtdProcessing = DtdProcessing.Parse;
+                // Without a resolver the DTD is never read and every element is reported undeclared.
+                settings.XmlResolver = new XmlUrlResolver();
                 settings.ValidationType = ValidationType.DTD;
                 settings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
 
@@ -105,7 +107,7 @@ namespace Zendavan.Rets.Client
 
         private void ValidationCallBack(object sender, ValidationEventArgs e)
         {
-            AddError(e.Message, e.Severity == XmlSeverityType.Warning ? XmlValidationResult.Warnings : XmlValidationResult.NotWellFormed);
+            AddError(e.Message, e.Severity == XmlSeverityType.Warning ? XmlValidationResult.Warnings : XmlValidationResult.NotValid);
         }
 
         private void AddError(string message, XmlValidationResult res)
