@@ -305,7 +305,9 @@ namespace CALVOLIX.Rets.Client {
         public bool Run() {
             AssertRequestReady();
             response = request.GetResponseStream();
-            ShowStatus("HTTP Status: (" + HttpStatusCode.ToString() + ") " + HttpStatusDescription);
+            if (response != null) {
+                ShowStatus("HTTP Status: (" + HttpStatusCode.ToString() + ") " + HttpStatusDescription);
+            }
             return response != null;
         }
 
@@ -869,8 +871,9 @@ namespace CALVOLIX.Rets.Client {
                 throw RetsError;
             }
             StringBuilder sb = new StringBuilder();
+            RetsResponseStream searchResponse = response;
             string line;
-            while (null != (line = response.ReadCompactLine())) {
+            while (null != (line = searchResponse.ReadCompactLine())) {
                 if (CompactLineType(line, "\t") == "DATA") {
                     sb.Append(",").Append(StripCompactLine(line, "\t", -1)).Append(ids_index);
                 }
