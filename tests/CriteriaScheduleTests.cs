@@ -66,5 +66,14 @@ namespace RetsConnector.Tests
             Func<DateTime, DateTime> run = m => m.AddDays(DateTime.DaysInMonth(m.Year, m.Month) - 1).AddHours(10);
             Assert.Equal(run(month) > now ? run(month) : run(month.AddMonths(1)), monthly.NextRun(DateTime.MinValue));
         }
+
+        [Fact]
+        public void YearlyScheduleOn29FebruaryRunsInEveryYear()
+        {
+            var yearly = new ScheduleTime(Frequency.yearly, new DateTime(2024, 2, 29, 10, 0, 0), 5);
+            DateTime now = DateTime.Now;
+            Func<int, DateTime> run = y => new DateTime(y, 2, DateTime.DaysInMonth(y, 2), 10, 0, 0);
+            Assert.Equal(run(now.Year) > now ? run(now.Year) : run(now.Year + 1), yearly.NextRun(DateTime.MinValue));
+        }
     }
 }

@@ -52,6 +52,46 @@ namespace RetsConnector.Tests
             }
         }
 
+        [Fact]
+        public void ListenerKeepsListeningAfterAReadFails()
+        {
+            var got = new BlockingQueue();
+            string name = Unique("pipe");
+            var pipe = new Pipe(name, (s, e) => got.Add(e.message));
+            try {
+                // The next read on the server side fails once, as a lost connection does.
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var server = (System.IO.Stream)typeof(Pipe).GetField("pipe", flags).GetValue(pipe);
+                typeof(Pipe).GetField("reader", flags).SetValue(pipe, new System.IO.StreamReader(new FailsOnce(server)));
+                Pipe.Write(name, "lost");
+                Thread.Sleep(500);
+                Pipe.Write(name, "after");
+                Assert.Equal("after", got.Take());
+            } finally { pipe.Close(); }
+        }
+
+        /// <summary>Throws an IOException on the first read, then reads the wrapped stream.</summary>
+        class FailsOnce : System.IO.Stream
+        {
+            readonly System.IO.Stream inner;
+            bool failed;
+            public FailsOnce(System.IO.Stream inner) { this.inner = inner; }
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (!failed) { failed = true; throw new System.IO.IOException("connection lost"); }
+                return inner.Read(buffer, offset, count);
+            }
+            public override bool CanRead => true;
+            public override bool CanSeek => false;
+            public override bool CanWrite => false;
+            public override long Length => throw new NotSupportedException();
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+            public override void Flush() { }
+            public override long Seek(long offset, System.IO.SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
+            public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+        }
+
         /// <summary>Hands what a pipe thread receives to the test thread, with a time limit.</summary>
         class BlockingQueue
         {

@@ -197,5 +197,15 @@ namespace RetsConnector.Tests
             Assert.Throws<RetsClientException>(() => CompactTable("\tListingID\tListPrice\t", "\tL1001\t432000\tX\t"));
             Assert.Throws<RetsClientException>(() => CompactTable("\tListingID\tListPrice\tCity\t", "\tL1001\t432000\t"));
         }
+
+        [Fact]
+        public void MultipartBodyOpeningWithTheBoundaryKeepsEveryPart()
+        {
+            byte[] body = Encoding.ASCII.GetBytes("--abc\r\nContent-ID: L1\r\nObject-ID: 1\r\n\r\nAAA\r\n"
+                + "--abc\r\nContent-ID: L1\r\nObject-ID: 2\r\n\r\nBBB\r\n--abc--\r\n");
+            MultipartPart[] parts = MultipartPart.GetParts(body, "multipart/parallel; boundary=\"abc\"");
+            Assert.Equal(new[] { "1", "2" }, parts.Select(p => p.Headers["Object-ID"]));
+            Assert.Equal(new[] { "AAA", "BBB" }, parts.Select(p => Encoding.ASCII.GetString(p.Body)));
+        }
     }
 }

@@ -215,5 +215,38 @@ namespace RetsConnector.Tests
             Assert.Equal(255, RunRunner(missing, missing));   // -1
             Assert.Equal(0, RunRunner());                      // interactive, nothing typed: no tasks
         }
+
+        [Fact]
+        public void FailedMediaLocationsKeepEveryDataRow()
+        {
+            Task task = NewTask("locfail", SearchOutputFormat.Text, "ListingID", "City");
+            TaskStep step = task[0];
+            step.Media.Add(new MediaSelection(step) { MediaType = Res.Parent.Object("Photo"), MediaIndexes = "1-3",
+                Storage = MediaSelection.StorageType.LocationInData });
+
+            new TaskRunner(SaveAndLoad(task)).Run();
+
+            Assert.Equal(Expected().Select(r => r["ListingID"] + "\t" + r["City"] + "\t"), File.ReadAllLines(step.DataFileName));
+        }
+
+        [Fact]
+        public void SavingTheTaskAgainKeepsTheFinishTimeOfTheLastRun()
+        {
+            Task task = NewTask("finish", SearchOutputFormat.Text, "ListingID");
+            task.Enabled = true;
+            task.AllowResume = true;
+            task.ResumeInScheduler = true;
+            task.RescheduleForResume = true;
+            task.RescheduleForResumeTime = 30;
+            string path = Path.Combine(dir, "finish.fir"), resumeFile = Path.Combine(dir, "finish.resume");
+            task.Save(path);
+            File.WriteAllText(resumeFile, "");
+            DateTime ran = DateTime.Now;
+            // The run stores its results in the file; the window's copy of the task is then saved again.
+            task.SaveRunResults(ran, "", null, task.LogFileName, TaskStatus.Failed, resumeFile);
+            task.Save(path);
+
+            Assert.InRange(Task.LoadFrom(path).NextScheduledTime(), ran.AddMinutes(30), ran.AddMinutes(31));
+        }
     }
 }

@@ -94,5 +94,29 @@ namespace RetsConnector.Tests
             Assert.True(read.Enabled);
             Assert.Single(read.Schedule);
         }
+
+        [Fact]
+        public void ShowingTheScheduleTabLeavesTheTaskAsItWas()
+        {
+            var unscheduled = new Task(name, "http://127.0.0.1/rets/login", "demo", "demo") { BaseFolder = dir };
+            unscheduled.AddStep(new TaskStep("RES", Res, unscheduled));
+            var weekly = new Task(name + "w", "http://127.0.0.1/rets/login", "demo", "demo") { BaseFolder = dir, Enabled = true };
+            weekly.AddStep(new TaskStep("RES", Res, weekly));
+            DateTime at = new DateTime(2024, 3, 6, 14, 30, 0);   // a Wednesday
+            weekly.AddScheduledTime(Frequency.weekly, at, 10);
+
+            using (var form = new Form { ClientSize = new System.Drawing.Size(660, 450) })
+            {
+                var tab = new ctrlScheduleSettings { Dock = DockStyle.Fill };
+                form.Controls.Add(tab);
+                form.Show();
+                tab.Task = unscheduled;
+                tab.Task = weekly;
+            }
+            // Only showing the tasks: nothing is added to or changed in their schedules.
+            Assert.Empty(unscheduled.Schedule);
+            Assert.Equal(10, weekly.Schedule[0].Slate);
+            Assert.Equal(at, weekly.Schedule[0].Time);
+        }
     }
 }
