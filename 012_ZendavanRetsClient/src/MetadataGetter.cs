@@ -98,9 +98,9 @@ namespace Zendavan.Rets.Client
                 // Error status.
                 this.exception = new RetsClientException("Metadata retrieval aborted by user", ex);
             }
-            catch (Exception calla)
+            catch (Exception ex)
             {
-                this.exception = new RetsClientException("Unable to get metadata", calla);
+                this.exception = new RetsClientException("Unable to get metadata", ex);
             }
             finally
             {

@@ -322,12 +322,12 @@ namespace Zendavan.Rets.Client {
 		protected override void ProcessRequestException(Exception ex, IHttpRequest rq, IHttpResponse wrs) {
 			// For a WebException the response comes from the exception. If it is 401 and the
 			// settings' dialog handles it, base processing is skipped.
-			if (ex is WebException ewse) {
-				wrs = RequestFactory.GetResponse(ewse);
+			if (ex is WebException wex) {
+				wrs = RequestFactory.GetResponse(wex);
 
 				// If the user is unauthorized, give the settings a chance to show a dialog
 				if (wrs != null && wrs.StatusCode == System.Net.HttpStatusCode.Unauthorized
-					&& Settings.CanShowDialog && Settings.ShowDialog(rq, ewse)) {
+					&& Settings.CanShowDialog && Settings.ShowDialog(rq, wex)) {
 					CYLATRA.Utils.Diagnostics.Trace("RetsClient", "{0} {1}\r\n{2}", (int)wrs.StatusCode, wrs.StatusDescription, wrs.Headers);
 					return;
 				}

@@ -221,54 +221,54 @@ namespace Zendavan.Rets.Connector.Runner {
 
         void listener_InfoAvailable(object sender, Pipe.PipeEventArgs e) {
             try {
-                string[] tckMsg = Pipe.Decode(e.message);
-                switch (tckMsg[0]) {
+                string[] info = Pipe.Decode(e.message);
+                switch (info[0]) {
                     case "RUN":
                         // Matches on the full typed name or its file name without extension,
                         // ignoring case, since a path may have been typed.
-                        if (currentTaskName.Equals(tckMsg[1], StringComparison.InvariantCultureIgnoreCase)
-                            || Path.GetFileNameWithoutExtension(currentTaskName).Equals(tckMsg[1], StringComparison.InvariantCultureIgnoreCase)) {
+                        if (currentTaskName.Equals(info[1], StringComparison.InvariantCultureIgnoreCase)
+                            || Path.GetFileNameWithoutExtension(currentTaskName).Equals(info[1], StringComparison.InvariantCultureIgnoreCase)) {
                             // Once a RUN message matches, the name is taken from the scheduler's
                             // spelling. The later PGS, FIN, TRD, STA and FAL checks compare
                             // exactly and case-sensitively against it.
-                            currentTaskName = tckMsg[1];
+                            currentTaskName = info[1];
                             ShowProgress("Started in Scheduler");
                             isRunning = true;
                         }
                         break;
                     case "PGS":
-                        if (currentTaskName == tckMsg[1]) {
+                        if (currentTaskName == info[1]) {
                             timeCounter = 0;
-                            ShowProgress(tckMsg[2]);
+                            ShowProgress(info[2]);
                             isRunning = true;
                         }
                         break;
                     case "FIN":
-                        if (currentTaskName == tckMsg[1]) {
-                            ShowProgress(tckMsg[1], "finished");
+                        if (currentTaskName == info[1]) {
+                            ShowProgress(info[1], "finished");
                             // The status arrives as text and must parse as a TaskStatus name. A
                             // parse error lands in the catch below, is only traced, and leaves
                             // isRunning set until the timeout.
-                            EvaluateStatus((TaskStatus)Enum.Parse(typeof(TaskStatus), tckMsg[2]));
+                            EvaluateStatus((TaskStatus)Enum.Parse(typeof(TaskStatus), info[2]));
                             isRunning = false;
                         }
                         break;
                     case "TRD":
-                        if (currentTaskName == tckMsg[1]) {
-                            ShowProgress(tckMsg[1], tckMsg[2]);
+                        if (currentTaskName == info[1]) {
+                            ShowProgress(info[1], info[2]);
                             EvaluateStatus(-1);
                             Console.WriteLine();
                             isRunning = false;
                         }
                         break;
                     case "STA":
-                        if (currentTaskName == tckMsg[1]) {
+                        if (currentTaskName == info[1]) {
                             timeCounter = 0;
                         }
                         break;
                     case "FAL":
-                        if (currentTaskName == tckMsg[1]) {
-                            ShowProgress(tckMsg[1], tckMsg[2]);
+                        if (currentTaskName == info[1]) {
+                            ShowProgress(info[1], info[2]);
                             EvaluateStatus(-1);
                             Console.WriteLine();
                             isRunning = false;

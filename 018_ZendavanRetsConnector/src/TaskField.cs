@@ -154,7 +154,7 @@ namespace Zendavan.Rets.Connector
             Field ef = null;
             Field asf = null;
             int nameCounter = 0;
-            int labelCounter = 0;
+            int caseInsensitiveCounter = 0;
             // The value -1 disables standard-name matching when this field has none, so blank
             // standard names never match each other.
             int standardNameCounter = string.IsNullOrEmpty(StandardName) ? -1 : 0;
@@ -173,7 +173,7 @@ namespace Zendavan.Rets.Connector
                 }
                 if (string.Compare(fd.Name(selectedName), name, true) == 0)
                 {
-                    if (labelCounter++ == 0)
+                    if (caseInsensitiveCounter++ == 0)
                     {
                         ef = i;
                     }
@@ -190,7 +190,7 @@ namespace Zendavan.Rets.Connector
             // through to the next, and ambiguity at every level returns null.
             if (nameCounter == 1)
                 return cf;
-            if (labelCounter == 1)
+            if (caseInsensitiveCounter == 1)
                 return ef;
             if (standardNameCounter == 1)
                 return asf;

@@ -77,14 +77,14 @@ namespace Zendavan.Rets.Client
             int second;
             // All null entries point at the first null index, so versions missing the node count
             // as equal to each other.
-            int hot = -1;
+            int firstNullIndex = -1;
             for (first = 0; first < pars.Length; first++)
             {
                 if (pars[first] == null)
                 {
-                    if (hot < 0)
-                        hot = first;
-                    elements[first] = new MdDiffElement(null, hot);
+                    if (firstNullIndex < 0)
+                        firstNullIndex = first;
+                    elements[first] = new MdDiffElement(null, firstNullIndex);
                     continue;
                 }
 
