@@ -63,7 +63,7 @@ namespace RetsConnector.Tests
                     TreeView criteria = MainWindowForms.Find<TreeView>(form, "lstCriteria");
                     criteria.SelectedNode = criteria.Nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith("GarageSpaces"));
                     var fields = MainWindowForms.Find<ctrlFieldList>(form, "lstFields");
-                    fields.SelectField(((TaskStep)((MDSFormCriteria)form).Step).Metadata.Field("Bedrooms"));
+                    fields.SelectField(((MDSFormCriteria)form).Step.Metadata.Field("Bedrooms"));
                     MainWindowForms.Find<Button>(form, "btnUpdateCriteria").PerformClick();
                     MainWindowForms.Find<Button>(form, "btnOK").PerformClick();
                     return true;

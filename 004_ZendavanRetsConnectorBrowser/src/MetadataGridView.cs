@@ -111,7 +111,7 @@ namespace Zendavan.Rets.Connector.Browser
 			}
 			catch(Exception err)
 			{
-				e.Value = (object) err.Message;
+				e.Value = err.Message;
 			}
 		}
 

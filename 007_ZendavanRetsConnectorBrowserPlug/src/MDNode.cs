@@ -447,7 +447,7 @@ namespace Zendavan.Rets.Connector.Browser.Plugins
 			{
 				// rowindex must be below VirtualRowsCount; the row header is set here because
 				// virtual rows carry no stored header.
-				MetadataItem mi = virtualRows[rowindex] as MetadataItem;
+				MetadataItem mi = virtualRows[rowindex];
 				if (mi == null) return null;
 				grid.Rows[rowindex].HeaderCell.Value = mi.Name;
 

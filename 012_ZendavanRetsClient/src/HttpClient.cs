@@ -196,9 +196,8 @@ namespace Zendavan.Rets.Client
 						Credentials.Remove(url, AuthenticationType);
 						Credentials.Add(url, AuthenticationType, credent);
 					} 
-					catch ( Exception ex )
+					catch ( Exception )
 					{
-						string dummy = ex.Message;
 					}
 				}
 			} 

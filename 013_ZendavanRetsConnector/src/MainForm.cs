@@ -796,7 +796,7 @@ namespace Zendavan.Rets.Connector
 			// An existing getter that already holds metadata is reused, and no new fetch is
 			// started.
 			if (mdGetter != null && mdGetter.Metadata != null) return;
-			mdGetter = MetadataGetter.Get(task.LoginUrl, (IRetsClientSettings)new ClientSettingsForm(task.LoginUrl, (IRetsClientSettings)this.task, task.UserAgentPassword), task.RetsVersion, task.PayloadName, true);
+			mdGetter = MetadataGetter.Get(task.LoginUrl, new ClientSettingsForm(task.LoginUrl, this.task, task.UserAgentPassword), task.RetsVersion, task.PayloadName, true);
 			// Handlers are removed before being added because Get may return a shared getter that
 			// is already subscribed. Removing an absent handler does nothing in C#.
 			mdGetter.Progress -= new Zendavan.Rets.Metadata.MetadataGetterProgressDelegate( mdg_Progress );

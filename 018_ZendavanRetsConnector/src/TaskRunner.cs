@@ -829,10 +829,10 @@ namespace Zendavan.Rets.Connector
                                 client = new RetsSimpleClient { Client = { PayloadName = Task.PayloadName }, RequestFactory = RequestFactory };
                                 client.Client.Settings.UserAgent = Task.UserAgent;
                                 client.Client.Settings.UserAgentPassword = Task.UserAgentPassword;
-                                ((IHttpClientSettings)client.Client.Settings).AuthType = Task.AuthType;
-                                ((IHttpClientSettings)client.Client.Settings).OAuthUrl = Task.OAuthUrl;
-                                ((IHttpClientSettings)client.Client.Settings).OAuthScope = Task.OAuthScope;
-                                ((IHttpClientSettings)client.Client.Settings).PreferPost = false;
+                                client.Client.Settings.AuthType = Task.AuthType;
+                                client.Client.Settings.OAuthUrl = Task.OAuthUrl;
+                                client.Client.Settings.OAuthScope = Task.OAuthScope;
+                                client.Client.Settings.PreferPost = false;
                                 client.Client.RetsVersion = Task.RetsVersion;
                                 // The first step's search timeout, but at least 60 seconds, is
                                 // used for login and metadata calls.

@@ -179,8 +179,8 @@ namespace CALVOLIX.Rets.Client {
             request = null;
             response = null;
             part = null;
-            ((IHttpClientSettings)client.Settings).UserName = username;
-            ((IHttpClientSettings)client.Settings).Password = password;
+            client.Settings.UserName = username;
+            client.Settings.Password = password;
             client.LogIn(url);
             return client.LoggedIn;
         }

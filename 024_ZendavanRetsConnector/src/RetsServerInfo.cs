@@ -411,8 +411,7 @@ namespace Zendavan.Rets.Connector
         {
             get
             {
-                string data = this.Serialize();
-                return data;
+                return this.Serialize();
             }
         }
 

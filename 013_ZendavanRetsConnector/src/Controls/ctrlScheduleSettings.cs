@@ -113,7 +113,7 @@ namespace Zendavan.Rets.Connector.Controls
 
 					// NumericUpDown throws if the value is outside 0..1440, so a stored offset
 					// outside that range fails here.
-					numIncrementalOffset.Value = (decimal)value.IncrementalOffset;
+					numIncrementalOffset.Value = value.IncrementalOffset;
 					lblLastRunTime.Text = this.TimeString( value.LastRun );
 					lblLastSuccessTime.Text = value.LastServerSuccessTime;
 					lblLastSuccessTime1.Text = this.TimeString(value.LastFoundModification);

@@ -350,7 +350,7 @@ namespace Zendavan.Rets.Connector.Controls
                         hints[3] = new FieldHint("date", step);
                         hints[4] = new FieldHint("time", step);
                         awaitingHints.CopyTo(hints, 5);
-                        txtMediaFileNames.Hints = (object[])hints;
+                        txtMediaFileNames.Hints = hints;
                         txtMediaFileNames.BaseFolder = task.BaseFolder ?? "";
 
                         if (step.Media.Count > 0)

@@ -32,17 +32,13 @@ namespace Zendavan.Rets.Connector
         /// </summary>
         public MetadataGetterStatus Status { get; private set; }
         public string Url { get; }
-        /// <summary>
-        /// Settings are cast to IHttpClientSettings here, so any settings object passed in must
-        /// implement that interface or the getter throws.
-        /// </summary>
-        public string UserName => ((IHttpClientSettings)clientSettings).UserName;
+        public string UserName => clientSettings.UserName;
         public string Password
         {
-            get => ((IHttpClientSettings)clientSettings).Password;
+            get => clientSettings.Password;
             // Writing the password changes the shared settings object, which can change what the
             // dictionary key would be for settings that hold it.
-            set => ((IHttpClientSettings)clientSettings).Password = value;
+            set => clientSettings.Password = value;
         }
         public string RetsVersion { get; }
         public string PayloadName { get; }
