@@ -109,7 +109,7 @@ namespace RetsConnector.Tests
     /// <summary>
     /// The main window's jobs (RetsConnector, 013): the task list, the task commands, the
     /// Scheduler's client side, settings and the debug trace settings. Tasks made here are named
-    /// i7-... and removed afterwards; the machine's shared files they touch are put back. Mono's
+    /// main-... and removed afterwards; the machine's shared files they touch are put back. Mono's
     /// Windows Forms crash with windows on two threads at once, so these run alone.
     /// </summary>
     [Collection(MainWindowForms.Name)]
@@ -162,10 +162,10 @@ namespace RetsConnector.Tests
         [Fact]
         public void TaskListListsTheFolderAndDeleteSelectsTheTaskBefore()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Unique("i7-list"));
+            string dir = Path.Combine(Path.GetTempPath(), Unique("main-list"));
             Directory.CreateDirectory(dir);
             try {
-                foreach (string name in new[] { "i7-a", "i7-b", "i7-c" })
+                foreach (string name in new[] { "main-a", "main-b", "main-c" })
                     NewTask(name).Save(Path.Combine(dir, name + ".fir"));
                 MainWindowUi.Run(() => {
                     var form = new Form();
@@ -175,15 +175,15 @@ namespace RetsConnector.Tests
                     form.Show();
                     ListView view = MainWindowUi.Find<ListView>(list, "lstTasks");
                     MainWindowUi.Pump(() => view.Items.Count == 3, "three tasks listed");
-                    Assert.Equal(new[] { "i7-a", "i7-b", "i7-c" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    Assert.Equal(new[] { "main-a", "main-b", "main-c" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
                     Assert.Equal("127.0.0.1", view.Items[2].SubItems[2].Text);
 
-                    list.SelectedTask = "i7-c";
-                    MainWindowUi.Pump(() => list.SelectedTask == "i7-c", "i7-c selected");
+                    list.SelectedTask = "main-c";
+                    MainWindowUi.Pump(() => list.SelectedTask == "main-c", "main-c selected");
                     list.DeleteCurrentTask();
-                    Assert.False(File.Exists(Path.Combine(dir, "i7-c.fir")));
-                    Assert.Equal("i7-b", list.SelectedTask);
-                    Assert.Equal(new[] { "i7-a", "i7-b" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    Assert.False(File.Exists(Path.Combine(dir, "main-c.fir")));
+                    Assert.Equal("main-b", list.SelectedTask);
+                    Assert.Equal(new[] { "main-a", "main-b" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
                     form.Close();
                 });
             } finally { Directory.Delete(dir, true); }
@@ -192,7 +192,7 @@ namespace RetsConnector.Tests
         [Fact]
         public void MainWindowListsATaskShowsItsLogScriptsItAndRenamesIt()
         {
-            string name = Unique("i7-main"), renamed = name + "-renamed";
+            string name = Unique("main-main"), renamed = name + "-renamed";
             string log = Path.Combine(Path.GetTempPath(), name + ".log");
             File.WriteAllText(log, "Running task \"" + name + "\"\nTask finished\n");
             Task task = NewTask(name);
@@ -245,7 +245,7 @@ namespace RetsConnector.Tests
         [Fact]
         public void ExportedTaskImportsUnderANewNameAndCopyRefusesATakenName()
         {
-            string name = Unique("i7-exp"), imported = name + "-imported", copy = "Copy of " + imported;
+            string name = Unique("main-exp"), imported = name + "-imported", copy = "Copy of " + imported;
             string dir = Path.Combine(Path.GetTempPath(), name);
             NewTask(name).Save();
             try {
@@ -300,7 +300,7 @@ namespace RetsConnector.Tests
         {
             string cfg = TraceSettings.ConfigFile;
             string saved = File.Exists(cfg) ? File.ReadAllText(cfg) : null;
-            string trace = Path.Combine(Path.GetTempPath(), Unique("i7-trace") + ".log");
+            string trace = Path.Combine(Path.GetTempPath(), Unique("main-trace") + ".log");
             try {
                 Directory.CreateDirectory(Path.GetDirectoryName(cfg));
                 File.WriteAllLines(cfg, new[] { "# kept as it is", "Connector\t+  " + trace, "Runner - " + trace + ".runner", "Monitor +" });
@@ -335,27 +335,27 @@ namespace RetsConnector.Tests
             UserInfo info = AppUser.Current.UserInfo;
             string saved = info.Code;
             try {
-                info.Code = "i7 earlier details";
+                info.Code = "earlier details";
                 MainWindowUi.Run(() => {
                     var messages = new List<string>();
                     using (MainWindowUi.Answer(MainWindowUi.IsMessageBox, f => { messages.Add(MainWindowUi.MessageText(f)); f.Close(); })) {
                         var form = new UserInfoForm();
                         form.Show();
                         TextBox details = MainWindowUi.All(form).OfType<TextBox>().Single();
-                        Assert.Equal("i7 earlier details", details.Text);
+                        Assert.Equal("earlier details", details.Text);
                         details.Text = "  ";
                         MainWindowUi.ButtonNamed(form, "OK").PerformClick();
                         MainWindowUi.Pump(() => messages.Count == 1, "the refusal");
                         Assert.Equal(DialogResult.None, form.DialogResult);
-                        Assert.Equal("i7 earlier details", AppUser.Current.UserInfo.Code);
+                        Assert.Equal("earlier details", AppUser.Current.UserInfo.Code);
 
-                        details.Text = "i7 tester, Example Co, i7@example.com";
+                        details.Text = "A. Tester, Example Co, tester@example.com";
                         MainWindowUi.ButtonNamed(form, "OK").PerformClick();
                         Assert.Equal(DialogResult.OK, form.DialogResult);
                         form.Close();
                     }
                 });
-                Assert.Equal("i7 tester, Example Co, i7@example.com", AppUser.Current.UserInfo.Code);
+                Assert.Equal("A. Tester, Example Co, tester@example.com", AppUser.Current.UserInfo.Code);
                 Assert.True(AppUser.Current.UserInfo.IsAcceptable);
             } finally { AppUser.Current.UserInfo.Code = saved; }
         }
@@ -411,14 +411,14 @@ namespace RetsConnector.Tests
                     form.Show();
                     var messages = new List<string>();
                     using (MainWindowUi.Answer(f => f.GetType().Name == "MessageBoxForm", f => { messages.Add(MainWindowUi.MessageText(f)); f.Close(); })) {
-                        ctrl.RunTask("i7-task", 'T');
+                        ctrl.RunTask("main-task", 'T');
                         Assert.True(heard.TryTake(out string command, 10000));
-                        Assert.Equal("RTi7-task", command);
+                        Assert.Equal("RTmain-task", command);
                         MainWindowUi.Pump(() => messages.Count == 1, "the refusal");
-                        Assert.StartsWith("The RetsConnectorScheduler service refused to run task 'i7-task'.", messages[0]);
+                        Assert.StartsWith("The RetsConnectorScheduler service refused to run task 'main-task'.", messages[0]);
 
                         // What the service broadcasts about a run reaches the window's events.
-                        string[][] broadcast = { new[] { "RUN", "i7-task" }, new[] { "PGS", "i7-task", "Step 1" }, new[] { "FIN", "i7-task", "Success" } };
+                        string[][] broadcast = { new[] { "RUN", "main-task" }, new[] { "PGS", "main-task", "Step 1" }, new[] { "FIN", "main-task", "Success" } };
                         foreach (string[] message in broadcast) {
                             int before = changes.Count;
                             scheduler.Write(Pipe.Encode(message));
@@ -426,13 +426,13 @@ namespace RetsConnector.Tests
                         }
                         Assert.Equal(new[] { SchedulerCtrl.TaskStatus.Started, SchedulerCtrl.TaskStatus.Progress, SchedulerCtrl.TaskStatus.Finished },
                             changes.Select(c => c.Change).ToArray());
-                        Assert.Equal("i7-task: Step 1", changes[1].Message);
+                        Assert.Equal("main-task: Step 1", changes[1].Message);
                         // The task list reads the run's results back only on "finished".
                         Assert.Equal("finished", changes[2].Status);
 
-                        ctrl.AbortTask("i7-task");
+                        ctrl.AbortTask("main-task");
                         Assert.True(heard.TryTake(out command, 10000));
-                        Assert.Equal("Ki7-task", command);
+                        Assert.Equal("Kmain-task", command);
 
                         Assert.True(ctrl.HomeCall());
                         MainWindowUi.Pump(() => messages.Count == 2, "the home call's refusal");
@@ -451,7 +451,7 @@ namespace RetsConnector.Tests
                 var ctrl = new SchedulerCtrl();
                 // Called after every new, imported or renamed task: it must not fail them.
                 ctrl.LoadNewTask();
-                var error = Assert.Throws<ApplicationException>(() => ctrl.RunTask("i7-task", ' '));
+                var error = Assert.Throws<ApplicationException>(() => ctrl.RunTask("main-task", ' '));
                 Assert.Equal("Unable to reach the RetsConnectorScheduler service. Please make sure the RetsConnectorScheduler service is running.", error.Message);
                 ctrl.Dispose();
             });

@@ -74,15 +74,15 @@ namespace RetsConnector.Tests
         [Fact]
         public void ServerNodeLoadsTheStandInsMetadataTree()
         {
-            var info = new RetsServerInfo("i10-browser", server.LoginUrl, RetsServerFixture.User, RetsServerFixture.Password, "", "", "RETS/1.7.2", "");
+            var info = new RetsServerInfo("browser", server.LoginUrl, RetsServerFixture.User, RetsServerFixture.Password, "", "", "RETS/1.7.2", "");
             var node = new ServerNode(info, browser);
             browser.Tree.Nodes["SERVERS"].Nodes.Add(node);
             browser.Tree.SelectedNode = node.Nodes[0];
             PumpUntil(() => node.Nodes[0] is MdNode);
 
-            Assert.True(browser.SelectNode("SERVERS:i10-browser:Metadata:Resource:Property:Class:RES:Field"));
+            Assert.True(browser.SelectNode("SERVERS:browser:Metadata:Resource:Property:Class:RES:Field"));
             Assert.Contains("ListPrice", Column("SystemName"));
-            Assert.True(browser.SelectNode("SERVERS:i10-browser:Metadata:Resource:Property:Lookup:Status:LookupType"));
+            Assert.True(browser.SelectNode("SERVERS:browser:Metadata:Resource:Property:Lookup:Status:LookupType"));
             Assert.Contains("Active", Column("LongValue"));
         }
 
@@ -93,7 +93,7 @@ namespace RetsConnector.Tests
             string after = MetadataFile("after.xml", "<LongName>List Price</LongName>", "<LongName>Asking Price</LongName>");
             var elements = new[] { new MdDiffTopElement(new FileInfo(before)), new MdDiffTopElement(new FileInfo(after)) };
             Type wrapperType = typeof(MdDiffTopElement).Assembly.GetType("Zendavan.Rets.Connector.Browser.Plugins.MdDiffWrapperNode");
-            var wrapper = (TreeNode)Activator.CreateInstance(wrapperType, new object[] { "i10-cmp", elements, browser });
+            var wrapper = (TreeNode)Activator.CreateInstance(wrapperType, new object[] { "cmp", elements, browser });
             browser.Tree.Nodes["MD Comparison"].Nodes.Add(wrapper);
             browser.Tree.SelectedNode = wrapper;
             PumpUntil(() => wrapper.Nodes.Count == 2);
@@ -105,7 +105,7 @@ namespace RetsConnector.Tests
 
             // Under the tree of the comparison, the changed field's two versions fall in different
             // groups (colours), an unchanged field's in the same one.
-            Assert.True(browser.SelectNode("MD Comparison:i10-cmp:System:Resource:Property:Class:RES:Field"));
+            Assert.True(browser.SelectNode("MD Comparison:cmp:System:Resource:Property:Class:RES:Field"));
             List<string> names = Column("before.xml");
             Assert.Equal(names, Column("after.xml"));
             DataGridViewRow price = browser.Grid.Rows[names.IndexOf("ListPrice")], city = browser.Grid.Rows[names.IndexOf("City")];

@@ -19,7 +19,7 @@ namespace RetsConnector.Tests
     [Collection(MainWindowForms.Name)]
     public class MetadataProblemDialogTests : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "i8-mds-" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "mds-" + Guid.NewGuid().ToString("N"));
 
         public MetadataProblemDialogTests() { Directory.CreateDirectory(dir); }
 
@@ -42,13 +42,13 @@ namespace RetsConnector.Tests
         public void RemovedFieldIsReplacedThroughTheDialogs()
         {
             Class old = Metadata(true).System.Resource("Property").Class("RES");
-            var task = new Task("i8-mds", "http://127.0.0.1/rets/login", "demo", "demo") { FieldNameToUse = FieldNameOption.System };
+            var task = new Task("mds", "http://127.0.0.1/rets/login", "demo", "demo") { FieldNameToUse = FieldNameOption.System };
             var step = new TaskStep("RES", old, task);
             task.AddStep(step);
             step.FieldsAdd(new[] { old.Field("ListingID"), old.Field("GarageSpaces") });
             step.AddCriterion(new Criterion(old, "ListPrice", Operations.Code.GE, new[] { "400000" }, step));
             step.AddCriterion(new Criterion(old, "GarageSpaces", Operations.Code.GE, new[] { "2" }, step));
-            string path = Path.Combine(dir, "i8-mds.fir");
+            string path = Path.Combine(dir, "mds.fir");
             task.Save(path);
             task = Task.LoadFrom(path);
 

@@ -50,8 +50,8 @@ namespace RetsConnector.Tests
             scheduler.Managing += (s, e) => {
                 if (e.cause == Broadcaster.ManagingAction.Added) {
                     Notify(scheduler, e.listener, "HI!", 2);
-                    Notify(scheduler, e.listener, "1ST", "i6-a", new DateTime(2030, 1, 2, 3, 4, 0), TaskStatus.Success);
-                    Notify(scheduler, e.listener, "1ST", "i6-b", new DateTime(2030, 1, 2, 5, 0, 0), TaskStatus.New);
+                    Notify(scheduler, e.listener, "1ST", "monitor-a", new DateTime(2030, 1, 2, 3, 4, 0), TaskStatus.Success);
+                    Notify(scheduler, e.listener, "1ST", "monitor-b", new DateTime(2030, 1, 2, 5, 0, 0), TaskStatus.New);
                     Notify(scheduler, e.listener, "VER", "RetsConnectorScheduler", "1.0.0.0");
                     Notify(scheduler, e.listener, "USR", "root", false, "http://127.0.0.1:6104");
                     Notify(scheduler, e.listener, "USF", "/usr/share/Zendavan/RetsConnector");
@@ -140,7 +140,7 @@ namespace RetsConnector.Tests
             using (var ui = new Ui(() => new ServiceMonitor(new string[0]))) {
                 ui.Until(() => ui.Rows().Length == 2 && ui.Find("lnkFlag").Visible, "greeting shown");
                 Assert.Contains("2 scheduled tasks", ui.Text("lblService"));
-                Assert.Equal(new[] { "i6-a;" + new DateTime(2030, 1, 2, 3, 4, 0) + ";Success;", "i6-b;" + new DateTime(2030, 1, 2, 5, 0, 0) + ";New;" }, ui.Rows());
+                Assert.Equal(new[] { "monitor-a;" + new DateTime(2030, 1, 2, 3, 4, 0) + ";Success;", "monitor-b;" + new DateTime(2030, 1, 2, 5, 0, 0) + ";New;" }, ui.Rows());
                 Assert.Contains("RetsConnectorScheduler 1.0.0.0", ui.Text("lblInfo"));
                 Assert.Contains("lease alive: False", ui.Text("lblInfo"));
                 Assert.Contains("never been reached", ui.Text("lnkFlag"));
@@ -149,35 +149,35 @@ namespace RetsConnector.Tests
                 // time: the pipe hands messages over in any order).
                 scheduler.Write(Pipe.Encode("TCK", "R", "5"));
                 ui.Until(() => ui.Text("lblService").Contains("is running"), "heartbeat shown");
-                scheduler.Write(Pipe.Encode("RUN", "i6-a"));
+                scheduler.Write(Pipe.Encode("RUN", "monitor-a"));
                 ui.Until(() => ui.Rows()[0].EndsWith(";Running;Started"), "run shown");
-                scheduler.Write(Pipe.Encode("PGS", "i6-a", "10 records"));
+                scheduler.Write(Pipe.Encode("PGS", "monitor-a", "10 records"));
                 ui.Until(() => ui.Rows()[0].EndsWith(";Running;10 records"), "progress shown");
-                scheduler.Write(Pipe.Encode("FIN", "i6-a", "Failed"));
-                ui.Until(() => ui.Rows()[0] == "i6-a;" + new DateTime(2030, 1, 2, 3, 4, 0) + ";Failed;Finished", "end shown");
-                scheduler.Write(Pipe.Encode("ADD", "i6-c", "later", "New"));
-                scheduler.Write(Pipe.Encode("REM", "i6-b"));
-                ui.Until(() => ui.Rows().Length == 2 && ui.Rows()[1].StartsWith("i6-c;later;New"), "ADD and REM applied");
+                scheduler.Write(Pipe.Encode("FIN", "monitor-a", "Failed"));
+                ui.Until(() => ui.Rows()[0] == "monitor-a;" + new DateTime(2030, 1, 2, 3, 4, 0) + ";Failed;Finished", "end shown");
+                scheduler.Write(Pipe.Encode("ADD", "monitor-c", "later", "New"));
+                scheduler.Write(Pipe.Encode("REM", "monitor-b"));
+                ui.Until(() => ui.Rows().Length == 2 && ui.Rows()[1].StartsWith("monitor-c;later;New"), "ADD and REM applied");
 
                 // Run the selected task: the command the Scheduler parses, then its refusal.
                 var list = (ListView)ui.Find("lvTasks");
                 ui.On(() => list.Items[1].Selected = true);
                 ui.On(() => { ((Button)ui.Find("btnRun")).PerformClick(); return 0; });
                 string run = Take(commands);
-                Assert.Equal("R i6-c", run.Split('|')[0]);
+                Assert.Equal("R monitor-c", run.Split('|')[0]);
                 string me = run.Split('|')[1];
                 Assert.StartsWith("Client", me);
                 ui.Until(() => ui.Rows()[1].Contains(";Refused;"), "refusal shown");
-                Assert.Contains("refused to run task 'i6-c'", ui.Text("lblMessage"));
+                Assert.Contains("refused to run task 'monitor-c'", ui.Text("lblMessage"));
 
                 ui.On(() => { ((Button)ui.Find("btnStop")).PerformClick(); return 0; });
-                Assert.Equal("Ki6-c|" + me, Take(commands));
-                Notify(scheduler, me, "ERR", "Task 'i6-c' is not running");
-                ui.Until(() => ui.Text("lblMessage") == "Task 'i6-c' is not running", "error shown");
+                Assert.Equal("Kmonitor-c|" + me, Take(commands));
+                Notify(scheduler, me, "ERR", "Task 'monitor-c' is not running");
+                ui.Until(() => ui.Text("lblMessage") == "Task 'monitor-c' is not running", "error shown");
 
                 // The log of a run asked for here opens in the main program's LogViewer.
-                Notify(scheduler, me, "LOG", "i6-c", "line one\r\nline two", "Succeeded");
-                ui.Until(() => Application.OpenForms.OfType<LogViewer>().Any(f => f.Text == "Log: i6-c"), "log shown");
+                Notify(scheduler, me, "LOG", "monitor-c", "line one\r\nline two", "Succeeded");
+                ui.Until(() => Application.OpenForms.OfType<LogViewer>().Any(f => f.Text == "Log: monitor-c"), "log shown");
                 ui.On(() => { foreach (var f in Application.OpenForms.OfType<LogViewer>().ToArray()) f.Close(); return 0; });
             }
         }
@@ -211,7 +211,7 @@ namespace RetsConnector.Tests
             // temp folder) get a folder of their own, so they meet no other Monitor or Scheduler
             // on this machine. Mono's tracer reports the first one's ShowAndActivate calls.
             string exe = new Uri(typeof(ServiceMonitor).Assembly.CodeBase).LocalPath;
-            string tmp = Path.Combine(Path.GetTempPath(), "i6-monitor-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            string tmp = Path.Combine(Path.GetTempPath(), "monitor-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(tmp);
             var activated = new ManualResetEvent(false);
             Process first = StartMonitor(tmp, "--trace=M:Zendavan.Rets.Connector.Monitor.ServiceMonitor:ShowAndActivate \"" + exe + "\" /minimized");

@@ -20,7 +20,7 @@ namespace RetsConnector.Tests
     {
         public static readonly string TaskFolder = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Zendavan", "ConnectorTasks");
-        readonly string prefix = "i5-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly string prefix = "scheduler-" + Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly string lockFile = Path.Combine(Path.GetTempPath(), "rcs-" + Guid.NewGuid().ToString("N") + ".lock");
         readonly Process homeCall, service;
 
@@ -176,11 +176,11 @@ namespace RetsConnector.Tests
         public void StatusAnswersForAKnownTaskAndFalForAnUnknownOne()
         {
             using (var listener = new SchedulerListener()) {
-                listener.Send("S i5-no-such-task");
+                listener.Send("S scheduler-no-such-task");
                 listener.Send("S " + scheduler.Scheduled);
                 Assert.Equal(new[] { "STA", scheduler.Scheduled, TaskStatus.New.ToString() },
                     listener.WaitFor(m => m[0] == "STA"));
-                Assert.Equal(new[] { "FAL", "i5-no-such-task", "Task does not exist" },
+                Assert.Equal(new[] { "FAL", "scheduler-no-such-task", "Task does not exist" },
                     listener.WaitFor(m => m[0] == "FAL"));
             }
         }

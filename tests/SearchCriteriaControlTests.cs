@@ -43,7 +43,7 @@ namespace RetsConnector.Tests
 
         static Criterion On(string field)
         {
-            var task = new Task("i8-criteria", "http://127.0.0.1/rets/login", "demo", "demo");
+            var task = new Task("criteria", "http://127.0.0.1/rets/login", "demo", "demo");
             return new Criterion(Res.Field(field), new TaskStep("RES", Res, task));
         }
 

@@ -47,21 +47,21 @@ namespace RetsConnector.Tests
             {
                 var machine = new MachineList();
                 var list = new RetsServerInfo.InfoList { globalRepository = machine };
-                list.Add(Define("i9-saved", "secret-i9"));
+                list.Add(Define("server-saved", "secret-pwd"));
 
                 // The user's settings hold the definition with the password encrypted; the
                 // machine's list holds none.
-                string stored = Settings.Default.Servers.Cast<string>().Single(s => s.StartsWith("i9-saved\t"));
-                Assert.DoesNotContain("secret-i9", stored);
-                Assert.DoesNotContain("secret-i9", string.Join("\n", machine.Data));
+                string stored = Settings.Default.Servers.Cast<string>().Single(s => s.StartsWith("server-saved\t"));
+                Assert.DoesNotContain("secret-pwd", stored);
+                Assert.DoesNotContain("secret-pwd", string.Join("\n", machine.Data));
 
                 Settings.Default.Reload();
                 var again = new RetsServerInfo.InfoList { globalRepository = machine };
                 again.Load();
-                RetsServerInfo read = again.FindServer("i9-saved");
+                RetsServerInfo read = again.FindServer("server-saved");
                 Assert.Equal(server.LoginUrl, read.Url);
                 Assert.Equal(RetsServerFixture.User, read.UserName);
-                Assert.Equal("secret-i9", read.Password);
+                Assert.Equal("secret-pwd", read.Password);
                 Assert.Equal("RETS/1.7.2", read.RetsVersion);
             }
             finally
@@ -76,13 +76,13 @@ namespace RetsConnector.Tests
         {
             Assert.False(AppUser.Current.IsAllowed(UserPrivilege.PaidUser));
             var list = new RetsServerInfo.InfoList { globalRepository = new MachineList(), localRepository = new MachineList() };
-            list.Add(Define("i9-one", "demo"));
-            list.Add(Define("i9-two", "demo"));
+            list.Add(Define("server-one", "demo"));
+            list.Add(Define("server-two", "demo"));
 
             Assert.False(list.CanAdd(false));
             Assert.True(list.CanModify(false));
-            Assert.Throws<ServerLimitException>(() => list.Add(Define("i9-three", "demo")));
-            Assert.Equal(new[] { "i9-one", "i9-two" }, list.Select(s => s.Name));
+            Assert.Throws<ServerLimitException>(() => list.Add(Define("server-three", "demo")));
+            Assert.Equal(new[] { "server-one", "server-two" }, list.Select(s => s.Name));
         }
 
         static Task TaskOn(string name, RetsServerInfo s)
@@ -119,11 +119,11 @@ namespace RetsConnector.Tests
         [Fact]
         public void ChangedServerIsSpreadToTheTasksThatUseIt()
         {
-            RetsServerInfo info = Define("i9-spread", "old-pwd");
-            string stale = Path.Combine(Task.WorkingFolder, "i9-stale.fir"), current = Path.Combine(Task.WorkingFolder, "i9-current.fir");
+            RetsServerInfo info = Define("server-spread", "old-pwd");
+            string stale = Path.Combine(Task.WorkingFolder, "server-stale.fir"), current = Path.Combine(Task.WorkingFolder, "server-current.fir");
             try
             {
-                TaskOn("i9-stale", info).Save(stale);
+                TaskOn("server-stale", info).Save(stale);
                 using (var dlg = new ServerSettings())
                 using (var unchanged = new ServerSettings())
                 using (var main = new MainForm())
@@ -134,11 +134,11 @@ namespace RetsConnector.Tests
                     dlg.SetServerInfo(info);
                     ((RetsClientSettingsControl)dlg.Controls.Find("settings", true)[0]).Password = "new-pwd";
                     dlg.GetServerInfo(info);
-                    TaskOn("i9-current", info).Save(current);
+                    TaskOn("server-current", info).Save(current);
 
                     // Only the task that differs from the changed server is offered, and it takes
                     // the new password into its file.
-                    Assert.Equal(new[] { "i9-stale" }, AnswerSpreadForm(() => SpreadServerChangesForm.Process(dlg, info, main)));
+                    Assert.Equal(new[] { "server-stale" }, AnswerSpreadForm(() => SpreadServerChangesForm.Process(dlg, info, main)));
                     Assert.Equal("new-pwd", Task.LoadFrom(stale).Password);
 
                     // A dialog closed without changes offers nothing.
@@ -157,7 +157,7 @@ namespace RetsConnector.Tests
         public void SettingsControlValuesLogIntoTheServer()
         {
             var control = new RetsClientSettingsControl();
-            RetsServerInfo info = Define("i9-test", RetsServerFixture.Password);
+            RetsServerInfo info = Define("server-test", RetsServerFixture.Password);
             control.Set(info.Url, info, info.UserAgentPassword);
             string message, log;
 

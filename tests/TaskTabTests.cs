@@ -20,8 +20,8 @@ namespace RetsConnector.Tests
     {
         static readonly Class Res = RETSMetadata.From(new StringReader(MetadataTests.StandInMetadata()), new List<string>())
             .System.Resource("Property").Class("RES");
-        readonly string dir = Path.Combine(Path.GetTempPath(), "i8-tabs-" + Guid.NewGuid().ToString("N"));
-        readonly string name = "i8-tabs-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly string dir = Path.Combine(Path.GetTempPath(), "tabs-" + Guid.NewGuid().ToString("N"));
+        readonly string name = "tabs-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         public TaskTabTests() { Directory.CreateDirectory(dir); }
 
@@ -75,7 +75,7 @@ namespace RetsConnector.Tests
             OnTab(new ctrlLogOptions(), task, tab => MainWindowForms.Find<CheckBox>(tab, "chkPerfInLog").Checked = true);
             OnTab(new ctrlNotificationOptions(), task, tab => {
                 MainWindowForms.Find<CheckBox>(tab, "chkEmailFailure").Checked = true;
-                MainWindowForms.Find<TextBox>(tab, "txtEmailFailure").Text = "i8@example.com";
+                MainWindowForms.Find<TextBox>(tab, "txtEmailFailure").Text = "tabs@example.com";
             });
             OnTab(new ctrlScheduleSettings(), task, tab => MainWindowForms.Find<CheckBox>(tab, "chkEnableScheduling").Checked = true);
 
@@ -90,7 +90,7 @@ namespace RetsConnector.Tests
             Assert.Equal(new[] { "Photo *" }, search.Media.Select(m => m.MetadataObjectName + " " + m.MediaIndexes));
             Assert.True(read.PerfMonToLog);
             Assert.True(read.UseEmailFailure);
-            Assert.Equal("i8@example.com", read.EmailFailure);
+            Assert.Equal("tabs@example.com", read.EmailFailure);
             Assert.True(read.Enabled);
             Assert.Single(read.Schedule);
         }

@@ -20,8 +20,8 @@ namespace RetsConnector.Tests
     public class TaskWizardTests : IClassFixture<RegisteredServerFixture>, IDisposable
     {
         readonly RegisteredServerFixture server;
-        readonly string dir = Path.Combine(Path.GetTempPath(), "i8-wizard-" + Guid.NewGuid().ToString("N"));
-        readonly string name = "i8-wizard-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly string dir = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
+        readonly string name = "wizard-" + Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly string cwd = Environment.CurrentDirectory;
 
         public TaskWizardTests(RegisteredServerFixture server)
