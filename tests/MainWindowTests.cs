@@ -107,7 +107,7 @@ namespace RetsConnector.Tests
     }
 
     /// <summary>
-    /// The main window's jobs (RetsConnector, 013): the task list, the task commands, the
+    /// The main window's jobs (RetsConnector): the task list, the task commands, the
     /// Scheduler's client side, settings and the debug trace settings. Tasks made here are named
     /// main-... and removed afterwards; the machine's shared files they touch are put back. Mono's
     /// Windows Forms crash with windows on two threads at once, so these run alone.

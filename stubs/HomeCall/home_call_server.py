@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the maker's licence / registration ("home call") web service; it refuses every call.
 
-Not part of the product. The suite's WCF client of that service (008 HomeCaller and
+Not part of the product. The suite's WCF client of that service (HomeCaller and
 ConnectionChecker: GetReg, Audit, SetContactInfo over BasicHttpBinding, SOAP 1.1) is pointed
 at this address by a setting. Every POST gets HTTP 500 with a SOAP 1.1 Fault (faultcode
 s:Client); every GET (ConnectionChecker's probe of the site) gets HTTP 403. So no licence,

@@ -2,7 +2,7 @@
 """RETS server stand-in for local runs and tests of the RETS Connector suite (not part of the product).
 
 No real RETS server can be had here, so this small one answers what the suite's client
-(012_ZendavanRetsClient, 022 RetsSimpleClient, 018 TaskRunner/Criteria) sends, from the
+(RetsClient, RetsSimpleClient, TaskRunner and Criteria) sends, from the
 files beside it: data/metadata.xml (STANDARD-XML metadata), data/listings.csv (32 made-up
 listings of resource Property, classes RES and LND) and photos/*.jpg (made by make_photos.py).
 
@@ -68,7 +68,7 @@ class Field:
         t = lambda tag: (el.findtext(tag) or "").strip()
         self.system, self.standard, self.datatype = t("SystemName"), t("StandardName"), t("DataType").upper()
         interp = t("Interpretation").upper()
-        # Same rule as Criteria.CriterionType (018): a lookup interpretation wins over DataType.
+        # Same rule as Criteria.CriterionType: a lookup interpretation wins over DataType.
         self.multi = interp == "LOOKUPMULTI"
         self.lookup = lookups.get(t("LookupName")) if interp in ("LOOKUP", "LOOKUPMULTI") else None
         if self.lookup is not None:
@@ -226,7 +226,7 @@ def text_pattern(item):
 
 
 class Dmql:
-    """DMQL2 as 018 Criteria.DMQL2 and TaskStep.QueriesString build it:
+    """DMQL2 as Criteria.DMQL2 and TaskStep.QueriesString build it:
     (F=v) criteria; ',' AND, '|' OR, '~' NOT, parentheses group; AND binds tighter than OR."""
 
     def __init__(self, text, cls, standard):
