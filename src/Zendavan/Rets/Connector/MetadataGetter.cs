@@ -104,20 +104,10 @@ namespace Zendavan.Rets.Connector
                 // The settings are read before the lock; a null settings object throws here and is
                 // turned into a null return by the catch below.
                 string key = Key(url, settings.UserName, retsVersion, settings.UserAgent, payloadName);
-                // The first lookup is done under a short lock for the common cached case; the
-                // lookup is repeated under the second lock because another thread may have
-                // added the key in between.
-                MetadataGetter result;
+                // Lookup and insertion share one lock, so two threads never add the same key.
                 lock (getters)
                 {
-                    if (getters.TryGetValue(key, out result))
-                    {
-                        return result;
-                    }
-                }
-                lock (getters)
-                {
-                    if (getters.TryGetValue(key, out result))
+                    if (getters.TryGetValue(key, out MetadataGetter result))
                     {
                         return result;
                     }
