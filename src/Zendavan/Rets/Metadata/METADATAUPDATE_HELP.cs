@@ -140,7 +140,7 @@ UpdateHelp
                 {
                     return null;
                 }
-                if (updateHelp == null || index >= updateHelp.Count)
+                if (index >= Count)
                 {
                     return null;
                 }
@@ -166,7 +166,7 @@ UpdateHelp
             {
                 return null;
             }
-            if (updateHelp == null || index >= updateHelp.Count)
+            if (index >= Count)
             {
                 return null;
             }

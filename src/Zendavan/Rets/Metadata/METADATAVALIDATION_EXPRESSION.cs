@@ -140,7 +140,7 @@ ValidationExpression
                 {
                     return null;
                 }
-                if (validationExpression == null || index >= validationExpression.Count)
+                if (index >= Count)
                 {
                     return null;
                 }
@@ -166,7 +166,7 @@ ValidationExpression
             {
                 return null;
             }
-            if (validationExpression == null || index >= validationExpression.Count)
+            if (index >= Count)
             {
                 return null;
             }

@@ -910,7 +910,7 @@ namespace Zendavan.Rets.Metadata
                 {
                     return null;
                 }
-                if (updateType == null || index >= updateType.Count)
+                if (index >= Count)
                 {
                     return null;
                 }
@@ -935,7 +935,7 @@ namespace Zendavan.Rets.Metadata
             {
                 return null;
             }
-            if (updateType == null || index >= updateType.Count)
+            if (index >= Count)
             {
                 return null;
             }
