@@ -444,6 +444,16 @@ namespace RetsConnector.Tests
         }
 
         [Fact]
+        public void CheckCommunicationWithoutTheServiceSaysItIsNotInstalled()
+        {
+            MainWindowUi.Run(() => {
+                var form = new ConnectionCheckerForm(null, false);
+                form.Show();
+                Assert.StartsWith("RETS Connector Scheduler service is not installed.", MainWindowUi.Find<Label>(form, "lblTopText").Text);
+            });
+        }
+
+        [Fact]
         public void WithoutTheSchedulerARunSaysSoAndAReloadIsLeftOut()
         {
             UseOwnPipe();

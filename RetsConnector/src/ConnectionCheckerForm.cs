@@ -174,13 +174,15 @@ namespace Zendavan.Rets.Connector
 
         private static string HomeCallUrl => AppUser.Current.HomeCallAddress;
 
-        // Mono's ServiceController implements no member; the Scheduler's service name stands in.
+        // Mono's ServiceController implements no member, and a service that is not installed has
+        // no controller; the Scheduler's service name stands in.
         private string ServiceName
         {
             get
             {
-                try { return ctrlService.ServiceName; }
-                catch( NotImplementedException ) { return "RETS Connector Scheduler"; }
+                try { if( ctrlService != null ) return ctrlService.ServiceName; }
+                catch( NotImplementedException ) { }
+                return "RETS Connector Scheduler";
             }
         }
 
@@ -414,7 +416,6 @@ namespace Zendavan.Rets.Connector
             pars[0] = Environment.NewLine;
             pars[1] = "RETS Connector";
             pars[2] = "Rets Connector" + " Web Service";
-            // Reads ctrlService.ServiceName, so every format call depends on ctrlService.
             pars[3] = ServiceName;
 
             var i = 10;
