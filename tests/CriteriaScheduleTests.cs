@@ -50,6 +50,25 @@ namespace RetsConnector.Tests
         }
 
         [Fact]
+        public void ModificationFieldFollowsAClassChangeAndCanBeCleared()
+        {
+            Resource property = RETSMetadata.From(new StringReader(MetadataTests.StandInMetadata()), new List<string>())
+                .System.Resource("Property");
+            var step = new TaskStep("RES", property.Class("RES"), new Task("criteria", server.LoginUrl, RetsServerFixture.User, RetsServerFixture.Password));
+            Assert.Same(property.Class("RES").Field("ModificationTimestamp"), step.ModificationField.Field);
+
+            // The field of the same system name in the new class, whichever way the class changes.
+            step.Metadata = property.Class("LND");
+            Assert.Same(property.Class("LND").Field("ModificationTimestamp"), step.ModificationField.Field);
+            step.SetMetadataClass(property.Class("RES"));
+            Assert.Same(property.Class("RES").Field("ModificationTimestamp"), step.ModificationField.Field);
+
+            step.ModificationField = null;
+            Assert.Null(step.ModificationField);
+            step.ModificationField = null;
+        }
+
+        [Fact]
         public void ScheduleTimeGivesTheNextRunTime()
         {
             // Every hour at :17, five minutes of slate: the first :17 at or after five minutes ago,

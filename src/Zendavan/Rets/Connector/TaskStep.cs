@@ -193,6 +193,7 @@ namespace Zendavan.Rets.Connector
 					{
 						media.Clear();
 					}
+					UnbindModificationField();
 					SetMetadataClassNC(value);
 				}
 			}
@@ -251,9 +252,8 @@ namespace Zendavan.Rets.Connector
 			}
 			set
 			{
-				// Assigning null while a field is set dereferences value.Field, and a new
-				// TaskField wrapping the same Field counts as unchanged.
-				if ((modificationField == null && SetDirty(value != null)) || SetDirty(!object.ReferenceEquals(modificationField.Field, value.Field)))
+				// A new TaskField wrapping the same Field counts as unchanged.
+				if (modificationField == null || value == null ? SetDirty(modificationField != value) : SetDirty(!object.ReferenceEquals(modificationField.Field, value.Field)))
 				{
 					modificationField = value;
 				}
@@ -393,7 +393,20 @@ namespace Zendavan.Rets.Connector
 		{
 			if (SetDirty(!object.ReferenceEquals(metadata, value)))
 			{
+				UnbindModificationField();
 				SetMetadataClassNC(value);
+			}
+		}
+
+		/// <summary>
+		/// The modification field keeps its names, so SetMetadataClassNC rebinds it in the new class
+		/// by system name, or drops it.
+		/// </summary>
+		private void UnbindModificationField()
+		{
+			if (modificationField != null)
+			{
+				modificationField.Field = null;
 			}
 		}
 
