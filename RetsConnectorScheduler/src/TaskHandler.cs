@@ -51,6 +51,9 @@ namespace Zendavan.Rets.Connector.Scheduler
 				catch ( Exception )
 				{
 				}
+				// Without a runner nobody reports the end of the run.
+				if ( runner == null && ProgressReport != null )
+					ProgressReport( this, new ProgressReportEventArgs( scheduledTask.Name, scheduledTask.Name + ": failed", TaskStatus.Failed ) );
 
 			}
 		}
@@ -522,6 +525,12 @@ namespace Zendavan.Rets.Connector.Scheduler
 				return;
 			}
 			HomeCaller.CheckMachineStatus();
+			lock ( runningTasks )
+				if ( runningTasks.ContainsKey( task.Name ) )
+				{
+					Notify( listener, "FAL", task.Name, "Task is already running" );
+					return;
+				}
 			task.Status = TaskStatus.Working;
 			task.Running = true;
 
@@ -529,7 +538,8 @@ namespace Zendavan.Rets.Connector.Scheduler
 			var handler = new TaskHandler( task, listener, mode );
 			handler.ProgressReport += RetsHandler_ProgressReport;
 			var taskThread = new Thread( handler.RunTask );
-			runningTasks[task.Name] = taskThread;
+			lock ( runningTasks )
+				runningTasks[task.Name] = taskThread;
 			taskThread.Start();
 			if ( Connector.Scheduler.Properties.Settings.Default.WinLog_Run )
 			{
@@ -563,7 +573,10 @@ namespace Zendavan.Rets.Connector.Scheduler
 				Notify( listener, "STA", task.Name, task.Status.ToString() );
 				return;
 			}
-			if ( runningTasks.ContainsKey( name ) )
+			bool running;
+			lock ( runningTasks )
+				running = runningTasks.ContainsKey( name );
+			if ( running )
 			{
 				Notify( listener, "STA", name, " Running" );
 			}
@@ -576,7 +589,10 @@ namespace Zendavan.Rets.Connector.Scheduler
 		private void KillTask( String name, string listener )
 		{
 			Thread t;
-			if ( runningTasks.TryGetValue( name, out t ) )
+			bool running;
+			lock ( runningTasks )
+				running = runningTasks.TryGetValue( name, out t );
+			if ( running )
 			{
 				try
 				{
@@ -597,16 +613,20 @@ namespace Zendavan.Rets.Connector.Scheduler
 		public int KillAllTasks()
 		{
 			int failed = 0;
-			foreach ( string name in runningTasks.Keys)
+			// Copied, since an aborted task removes itself from the list.
+			KeyValuePair<string, Thread>[] tasks;
+			lock ( runningTasks )
+				tasks = runningTasks.ToArray();
+			foreach ( var task in tasks )
 			{
 				try
 				{
-					runningTasks[name].Abort();
+					task.Value.Abort();
 				}
 				catch( Exception e )
 				{
 					++failed;
-					EventLog.WriteEntry( "Rets Connector Scheduler", "Failed to kill task " + name + ".\r\n" + ExceptionHandler.ExceptionInfo(e), EventLogEntryType.Error );
+					EventLog.WriteEntry( "Rets Connector Scheduler", "Failed to kill task " + task.Key + ".\r\n" + ExceptionHandler.ExceptionInfo(e), EventLogEntryType.Error );
 				}
 			}
 			return failed;
@@ -623,7 +643,8 @@ namespace Zendavan.Rets.Connector.Scheduler
 				}
 				else
 				{
-					runningTasks.Remove( e.Task );
+					lock ( runningTasks )
+						runningTasks.Remove( e.Task );
 					NotifyAll( "FIN", e.Task, e.Status );
 					var handler = sender as TaskHandler;
 					if ( handler == null )
@@ -644,13 +665,14 @@ namespace Zendavan.Rets.Connector.Scheduler
 						CYLATRA.Utils.Diagnostics.Trace( "Scheduler", "Sending log ({0}B) to {1}", log.Length, handler.Listener );
 						Notify( handler.Listener, "LOG", e.Task, log, e.Status );
 					}
-					foreach ( ScheduledTask t in scheduledTasks )
-					{
-						if ( t.Name != e.Task )
-							continue;
-						t.Status = e.Status;
-						break;
-					}
+					lock ( scheduledTasks )
+						foreach ( ScheduledTask t in scheduledTasks )
+						{
+							if ( t.Name != e.Task )
+								continue;
+							t.Status = e.Status;
+							break;
+						}
 				}
 			}
 			catch ( Exception x )
