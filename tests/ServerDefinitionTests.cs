@@ -154,6 +154,25 @@ namespace RetsConnector.Tests
         }
 
         [Fact]
+        public void CopyOfAServerWithItsOwnCoderKeepsThePasswords()
+        {
+            var own = new RetsServerInfo(new DEScoder("copy-key-for-tests", "copy-iv"))
+                { Name = "server-copy", Url = server.LoginUrl, Password = "copy-pwd", UserAgentPassword = "copy-ua" };
+            var copy = new RetsServerInfo(own);
+            Assert.Equal("copy-pwd", copy.Password);
+            Assert.Equal("copy-ua", copy.UserAgentPassword);
+        }
+
+        [Fact]
+        public void RetsVersionsCompareByNumberThenByLength()
+        {
+            Assert.Equal(-1, RetsServerInfo.CompareRetsVersions("RETS/1.5", "RETS/1.7"));
+            Assert.Equal(1, RetsServerInfo.CompareRetsVersions("RETS/1.8", "1.7.2"));
+            Assert.Equal(-1, RetsServerInfo.CompareRetsVersions("1.7", "RETS/1.7.2"));
+            Assert.Equal(0, RetsServerInfo.CompareRetsVersions("RETS/1.7.2", "1.7.2"));
+        }
+
+        [Fact]
         public void SettingsControlValuesLogIntoTheServer()
         {
             var control = new RetsClientSettingsControl();

@@ -228,7 +228,10 @@ namespace Zendavan.Rets.Connector
         public RetsServerInfo(RetsServerInfo other)
             : this(other.Name, other.Url, other, other.RetsVersion, other.Payload)
         {
+            // The passwords were stored with the default coder; stored again with the copy's own.
             localCoder = other.localCoder;
+            Password = other.Password;
+            UserAgentPassword = other.UserAgentPassword;
         }
 
         public static bool TestConnection(string url, IRetsClientSettings cfg, ClientUserAgent ua, string retsVersion, out string finalMessage, out string logText)
@@ -901,11 +904,11 @@ namespace Zendavan.Rets.Connector
                 int.TryParse(v2s[i], out v2);
                 if (v1 < v2)
                 {
-                    return 1;
+                    return -1;
                 }
                 else if (v1 > v2)
                 {
-                    return -1;
+                    return 1;
                 }
             }
             return v1s.Length >= v2s.Length ? 0 : -1;
