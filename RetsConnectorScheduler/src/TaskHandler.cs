@@ -525,21 +525,23 @@ namespace Zendavan.Rets.Connector.Scheduler
 				return;
 			}
 			HomeCaller.CheckMachineStatus();
+			var handler = new TaskHandler( task, listener, mode );
+			handler.ProgressReport += RetsHandler_ProgressReport;
+			var taskThread = new Thread( handler.RunTask );
+			// Checked and taken in one step: the timer's and the pipe's threads both start tasks.
 			lock ( runningTasks )
+			{
 				if ( runningTasks.ContainsKey( task.Name ) )
 				{
 					Notify( listener, "FAL", task.Name, "Task is already running" );
 					return;
 				}
+				runningTasks[task.Name] = taskThread;
+			}
 			task.Status = TaskStatus.Working;
 			task.Running = true;
 
 			NotifyAll( "RUN", task.Name );
-			var handler = new TaskHandler( task, listener, mode );
-			handler.ProgressReport += RetsHandler_ProgressReport;
-			var taskThread = new Thread( handler.RunTask );
-			lock ( runningTasks )
-				runningTasks[task.Name] = taskThread;
 			taskThread.Start();
 			if ( Connector.Scheduler.Properties.Settings.Default.WinLog_Run )
 			{
